@@ -55,10 +55,10 @@ namespace Torvoza.Eip
                     System.Data.DataRow oweRow = Common.GenericCommon.GetDataRowByDataTableSelect((System.Data.DataTable)dgOtherInfoHorz.DataSource, filter);
 
                     System.Data.DataTable dt = (System.Data.DataTable)dgDetailHorz.DataSource;
-                    // In the horizontal layout the column field name is an OrderID. The customer
-                    // is resolved through the OrderCustomer table. If no row matches, CustomerID
+                    // In the horizontal layout the column field name is a Customer_ID. The customer
+                    // is resolved through the Customer table. If no row matches, CustomerID
                     // stays empty and the option lookup below finds nothing.
-                    System.Data.DataRow row1 = Common.GenericCommon.GetDataRowByDataTableSelect(dt.DataSet.Tables["OrderCustomer"], "OrderID = '" + gvDetailHorz.FocusedColumn.FieldName.Trim() + "'");
+                    System.Data.DataRow row1 = Common.GenericCommon.GetDataRowByDataTableSelect(dt.DataSet.Tables["Customer"], "Customer_ID = '" + gvDetailHorz.FocusedColumn.FieldName.Trim() + "'");
                     string CustomerID = "";
                     if (row1 != null)
                     {
@@ -461,7 +461,7 @@ namespace Torvoza.Eip
                     }
 
                     // Option value "1" allows saving over credit without the user right.
-                    if (Regent.Generic.GlobalRegent.CacheManager.GetOption("AllowSaveWhenSortingOverAbate") == "1")
+                    if (CacheManager.GetOption("AllowSaveWhenSortingOverAbate") == "1")
                     {
                         return true;
                     }
