@@ -27,10 +27,17 @@ namespace SmartOweSorting.Tests
         public Action<Form> OnDialog;
         private readonly Timer timer = new Timer { Interval = 20 };
 
-        public Driver(string user = "U001", Action<DataSet> change = null)
+        public readonly string File;
+
+        /// <summary>Opens the form on a new copy of the seed data, or on the given data file.</summary>
+        public Driver(string user = "U001", Action<DataSet> change = null, string file = null)
         {
-            string file = Path.Combine(Path.GetTempPath(), "sos-" + Guid.NewGuid().ToString("N") + ".xml");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SeedData.xml"), file);
+            if (file == null)
+            {
+                file = Path.Combine(Path.GetTempPath(), "sos-" + Guid.NewGuid().ToString("N") + ".xml");
+                System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SeedData.xml"), file);
+            }
+            File = file;
             DataStore.FilePath = file;
             if (change != null)
             {

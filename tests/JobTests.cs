@@ -60,5 +60,125 @@ namespace SmartOweSorting.Tests
                 Assert.NotEmpty(info.Select("ItemKey='SalesData'"));
             }
         }
+
+        [Fact]
+        public void ColumnView_Query_OneColumnPerChannel()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", true, "C001", "C002");
+                var view = d.View("gvDetailHorz");
+                Assert.Equal("北京店", view.Columns["C001"].Caption);
+                Assert.Equal("上海店", view.Columns["C002"].Caption);
+                DataRow row = d.Table("dgDetailHorz").Select("Goods_No='G001' AND ColorID='01' AND FieldName='S2'").Single();
+                Assert.Equal("M", row["Size"]);
+                Assert.Equal(4, row["UsableStockQuantity"]);
+                DataRow owe = d.Table("dgOtherInfoHorz").Select("Goods_No='G001' AND ColorID='01' AND Size='M' AND ItemKey='OrderOweDetail'").Single();
+                Assert.Equal(new[] { 3, 1 }, new[] { Convert.ToInt32(owe["C001"]), Convert.ToInt32(owe["C002"]) });
+            }
+        }
+
+        [Fact]
+        public void AutoAllocate_BothViews_SharesStockAmongChannels()
+        {
+            foreach (bool horizontal in new[] { false, true })
+            {
+                using (var d = new Driver())
+                {
+                    d.Query("W01", horizontal, "C001", "C002");
+                    d.Allocate(0);
+                    DataTable detail = horizontal ? d.Table("dgDetailHorz") : d.Table("dgDetail");
+                    int[] total = Enumerable.Range(1, 5).Select(i => horizontal
+                        ? Convert.ToInt32(detail.Compute("SUM(SumAssignQuantity)", "Goods_No='G001' AND ColorID='01' AND FieldName='S" + i + "'"))
+                        : Convert.ToInt32(detail.Compute("SUM(S" + i + ")", "Goods_No='G001' AND ColorID='01'"))).ToArray();
+                    Assert.Equal(new[] { 2, 4, 1, 0, 1 }, total);
+                }
+            }
+        }
+
+        [Fact]
+        public void AllocateByChannel_ColumnView_FillsOnlyTheFocusedChannel()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", true, "C001", "C002");
+                d.View("gvDetailHorz").FocusedColumn = d.View("gvDetailHorz").Columns["C002"];
+                d.Allocate(1);
+                DataTable detail = d.Table("dgDetailHorz");
+                Assert.Equal(0, Convert.ToInt32(detail.Compute("SUM(C001)", "")));
+                Assert.Equal(3, Convert.ToInt32(detail.Compute("SUM(C002)", "Goods_No='G001'")));
+            }
+        }
+
+        [Fact]
+        public void EditCell_RowView_ChecksAndUpdatesFigures()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001", "C003");
+                DataTable detail = d.Table("dgDetail");
+                int c001 = detail.Rows.IndexOf(detail.Select("Goods_No='G001' AND Customer_ID='C001'").Single());
+                int c003 = detail.Rows.IndexOf(detail.Select("Goods_No='G001' AND Customer_ID='C003'").Single());
+                Assert.False(d.Edit("gvDetail", c001, "S1", -1));
+                Assert.Equal("配货数不能为负数", d.Messages.Last());
+                Assert.False(d.Edit("gvDetail", c001, "S1", 3));
+                Assert.Equal("配货数不能大于可用库存", d.Messages.Last());
+                Assert.False(d.Edit("gvDetail", c003, "S3", 3));
+                Assert.Equal("配货数不能大于欠数", d.Messages.Last());
+                Assert.True(d.Edit("gvDetail", c003, "S3", 2));
+                DataTable info = d.Table("dgOtherInfo");
+                Assert.Equal(0, info.Select("Goods_No='G001' AND ColorID='02' AND Customer_ID='C003' AND ItemKey='OrderOweDetail'").Single()["S3"]);
+                Assert.Equal(1, info.Select("Goods_No='G001' AND ColorID='02' AND Customer_ID='C003' AND ItemKey='UsableStock'").Single()["S3"]);
+                DataRow credit = d.Table("dgCustomerCredit").Select("Customer_ID='C003' AND ItemName='本次配货'").Single();
+                Assert.Equal(298.5m, Convert.ToDecimal(credit["ItemValue"]));
+            }
+        }
+
+        [Fact]
+        public void EditCell_ColumnView_ChecksOweForTheChannelOption()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", true, "C001", "C003");
+                DataTable detail = d.Table("dgDetailHorz");
+                int row = detail.Rows.IndexOf(detail.Select("Goods_No='G001' AND ColorID='02' AND FieldName='S3'").Single());
+                Assert.False(d.Edit("gvDetailHorz", row, "C003", -1));
+                Assert.Equal("配货数不能为负数", d.Messages.Last());
+                Assert.False(d.Edit("gvDetailHorz", row, "C003", 3));
+                Assert.Equal("配货数不能大于欠数", d.Messages.Last());
+                Assert.False(d.Edit("gvDetailHorz", row, "C001", 4));
+                Assert.Equal("配货数不能大于可用库存", d.Messages.Last());
+                Assert.True(d.Edit("gvDetailHorz", row, "C003", 2));
+                Assert.Equal(2, detail.Rows[row]["SumAssignQuantity"]);
+            }
+        }
+
+        [Fact]
+        public void Save_BothViews_WritesDocumentsAndReducesOweAndStock()
+        {
+            foreach (bool horizontal in new[] { false, true })
+            {
+                string file;
+                using (var d = new Driver())
+                {
+                    file = d.File;
+                    d.Query("W01", horizontal, "C002");
+                    d.Click("btnSaveSorting");
+                    Assert.Equal("请输入配货数量", d.Messages.Last());
+                    d.Allocate(0);
+                    d.Click("btnSaveSorting");
+                    Assert.StartsWith("成功生成配货单:PH0004", d.Messages.Last());
+                    Assert.True(d.Form.IsDisposed);
+                }
+                Assert.Single(Driver.Data.Tables["Sorting"].Select("SortingID='PH0004' AND Customer_ID='C002'"));
+                using (var d = new Driver(file: file))
+                {
+                    d.Query("W01", false, "C002");
+                    DataTable info = d.Table("dgOtherInfo");
+                    Assert.Equal(2, info.Select("Goods_No='G001' AND ColorID='01' AND ItemKey='OrderOweDetail'").Single()["Quantity"]);
+                    Assert.Equal(new[] { 1, 3, 0, 0, 1 }, Enumerable.Range(1, 5).Select(i => Convert.ToInt32(info.Select("Goods_No='G001' AND ColorID='01' AND ItemKey='UsableStock'").Single()["S" + i])));
+                }
+            }
+        }
     }
 }
