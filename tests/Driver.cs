@@ -34,8 +34,12 @@ namespace SmartOweSorting.Tests
         {
             if (file == null)
             {
-                file = Path.Combine(Path.GetTempPath(), "sos-" + Guid.NewGuid().ToString("N") + ".xml");
-                System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SeedData.xml"), file);
+                string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sos-" + Guid.NewGuid().ToString("N"))).FullName;
+                foreach (string name in new[] { "SeedData.xml", "blank.png" })
+                {
+                    System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(folder, name));
+                }
+                file = Path.Combine(folder, "SeedData.xml");
             }
             File = file;
             DataStore.FilePath = file;
@@ -82,15 +86,17 @@ namespace SmartOweSorting.Tests
             edit.PerformClick(edit.Properties.Buttons[0]);
         }
 
-        /// <summary>Checks the rows of a list dialog that match, then presses OK.</summary>
+        /// <summary>Checks (or, in a single-choice list, selects) the rows of a list dialog that match, then presses OK.</summary>
         public static void CheckAndAccept(Form f, Func<DataRow, bool> match)
         {
             var grid = Find<DataGridView>(f).First();
             foreach (DataGridViewRow row in grid.Rows)
             {
-                if (match((DataRow)row.Tag)) row.Cells[0].Value = true;
+                if (!match((DataRow)row.Tag)) continue;
+                if (grid.Columns[0] is DataGridViewCheckBoxColumn) row.Cells[0].Value = true;
+                else grid.CurrentCell = row.Cells[0];
             }
-            f.DialogResult = DialogResult.OK;
+            Find<Button>(f).First(b => b.Name == "OK").PerformClick();
         }
 
         /// <summary>Runs one entry of the 出货完成 popup menu as a user does.</summary>

@@ -1,6 +1,9 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Xunit;
 
@@ -178,6 +181,149 @@ namespace SmartOweSorting.Tests
                     Assert.Equal(2, info.Select("Goods_No='G001' AND ColorID='01' AND ItemKey='OrderOweDetail'").Single()["Quantity"]);
                     Assert.Equal(new[] { 1, 3, 0, 0, 1 }, Enumerable.Range(1, 5).Select(i => Convert.ToInt32(info.Select("Goods_No='G001' AND ColorID='01' AND ItemKey='UsableStock'").Single()["S" + i])));
                 }
+            }
+        }
+
+        [Fact]
+        public void TempSave_StoresTheDocumentAndShowsItsNumber()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001");
+                d.Allocate(0);
+                d.Click("btnTempSave");
+                Assert.Equal("临时保存成功，临时单号为：LS0001", d.Messages.Last());
+                Assert.Single(Driver.Data.Tables["SmartSorting"].Select("SmartSortingID='LS0001'"));
+                Assert.NotEmpty(Driver.Data.Tables["SmartSortingDetail"].Select("SmartSortingID='LS0001' AND Customer_ID='C001'"));
+            }
+        }
+
+        [Fact]
+        public void CreditPage_ListsEveryChosenChannel()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001", "C003");
+                d.Click("btnNext");
+                d.Click("btnSearchCredit");
+                DataTable credit = d.Table("dgCreditDetail");
+                Assert.Equal(2, credit.Rows.Count);
+                Assert.Equal(12318.4m, Convert.ToDecimal(credit.Select("Customer_ID='C001'").Single()["AllCustomerAccount"]));
+                Assert.False(d.View("gvCreditDetail").Columns["OutAmountJzb"].Visible);
+            }
+        }
+
+        [Fact]
+        public void OtherInfoChoice_IsSavedAndPreCheckedOnNextOpening()
+        {
+            string file;
+            using (var d = new Driver())
+            {
+                file = d.File;
+                var edit = d.Get<ButtonEdit>("bcsOtherInfoItem");
+                d.OnDialog = f => Driver.CheckAndAccept(f, r => r["ItemName"].ToString() == "StockData");
+                edit.PerformClick(edit.Properties.Buttons[0]);
+            }
+            using (var d = new Driver(file: file))
+            {
+                Assert.Equal("销售,库存,总订数", d.Get<ButtonEdit>("bcsOtherInfoItem").Text);
+            }
+        }
+
+        [Fact]
+        public void OutputScheme_IsSavedRestoredAndAddsGoodsColumns()
+        {
+            string file;
+            using (var d = new Driver())
+            {
+                file = d.File;
+                var edit = d.Get<Torvoza.Controls.ButtonEditOutputItemSelect>("buttonEditOutputItemSelect1");
+                d.OnDialog = f => Driver.CheckAndAccept(f, r => r["FieldName"].ToString() == "Brand");
+                edit.PerformClick(edit.Properties.Buttons[1]);
+                edit.PerformClick(edit.Properties.Buttons[0]);
+            }
+            using (var d = new Driver(file: file))
+            {
+                Assert.Equal("品牌", d.Get<ButtonEdit>("buttonEditOutputItemSelect1").Text);
+                d.Query("W01", false, "C001");
+                Assert.Equal("拓沃", d.Table("dgDetail").Select("Goods_No='G001'").Single()["Brand"]);
+            }
+        }
+
+        [Fact]
+        public void Picture_LoadsForTheFocusedRowAndOpensLarge()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001");
+                DataTable detail = d.Table("dgDetail");
+                d.View("gvDetail").FocusedRowHandle = detail.Rows.IndexOf(detail.Select("Goods_No='G001'").Single());
+                var picture = d.Get<PictureEdit>("pictureEdit1");
+                for (int i = 0; i < 200 && picture.Image == null; i++)
+                {
+                    System.Threading.Thread.Sleep(10);
+                    Application.DoEvents();
+                }
+                Assert.NotNull(picture.Image);
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d.Form, new object[] { new KeyEventArgs(Keys.Control | Keys.D3) });
+                Form large = Application.OpenForms["GoodsPictureForm"];
+                Assert.NotNull(large);
+                large.Close();
+            }
+        }
+
+        [Fact]
+        public void SwitchView_ShowsTheMatchingPanels()
+        {
+            using (var d = new Driver())
+            {
+                d.Get<CheckEdit>("chkCustomerHorz").Checked = true;
+                Assert.Equal(SplitPanelVisibility.Panel2, d.Get<SplitContainerControl>("splitContainerControl4").PanelVisibility);
+                d.Get<CheckEdit>("chkCustomerHorz").Checked = false;
+                Assert.Equal(SplitPanelVisibility.Panel1, d.Get<SplitContainerControl>("splitContainerControl5").PanelVisibility);
+            }
+        }
+
+        [Fact]
+        public void Close_WithRows_AsksAndNoKeepsItOpen()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001");
+                d.Click("btnCancel");
+                Assert.Equal("配货未完成，请确认是否退出？", d.Messages.Last());
+                Assert.False(d.Form.IsDisposed);
+                Assert.True(d.Form.Visible);
+            }
+        }
+
+        [Fact]
+        public void Grid_BlanksZeroesMergesAndColours()
+        {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001", "C002");
+                var view = d.View("gvDetail");
+                DataTable detail = d.Table("dgDetail");
+                int row = detail.Rows.IndexOf(detail.Select("Goods_No='G001' AND Customer_ID='C001'").Single());
+                Assert.Equal("", view.GetRowCellDisplayText(row, view.Columns["S2"]));
+                Assert.True(d.Edit("gvDetail", row, "S2", 1));
+                Assert.Equal("1", view.GetRowCellDisplayText(row, view.Columns["S2"]));
+                Assert.Equal(Color.Red, view.GetRowCellAppearance(row, view.Columns["S2"]).ForeColor);
+                Assert.NotEqual(Color.Red, view.GetRowCellAppearance(row, view.Columns["S3"]).ForeColor);
+                Assert.Contains(Enumerable.Range(1, view.RowCount - 1), i => view.IsCellMerged(i, view.Columns["Goods_No"]));
+                for (int i = 1; i < view.RowCount; i++)
+                {
+                    bool sameGoods = Equals(view.GetRowCellValue(i, "Goods_No"), view.GetRowCellValue(i - 1, "Goods_No"));
+                    Assert.Equal(sameGoods, view.IsCellMerged(i, view.Columns["Goods_No"]));
+                    Assert.False(view.IsCellMerged(i, view.Columns["S1"]));
+                }
+                Assert.True(view.Columns["UnitPrice"].Visible);
+            }
+            using (var d = new Driver("U002"))
+            {
+                d.Query("W01", false, "C001");
+                Assert.False(d.View("gvDetail").Columns["UnitPrice"].Visible);
             }
         }
     }
