@@ -317,6 +317,8 @@ namespace Torvoza.Eip
             // splitContainerControl1
             // 
             this.splitContainerControl1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainerControl1.Size = new System.Drawing.Size(990, 520);
+            this.splitContainerControl1.SplitterPosition = 280;
             this.splitContainerControl1.Horizontal = false;
             this.splitContainerControl1.Name = "splitContainerControl1";
             this.splitContainerControl1.Panel1.Controls.Add(this.splitContainerControl4);
@@ -333,6 +335,8 @@ namespace Torvoza.Eip
             // splitContainerControl2
             // 
             this.splitContainerControl2.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainerControl2.Size = new System.Drawing.Size(990, 236);
+            this.splitContainerControl2.SplitterPosition = 600;
             this.splitContainerControl2.Horizontal = true;
             this.splitContainerControl2.Name = "splitContainerControl2";
             this.splitContainerControl2.Panel1.Controls.Add(this.splitContainerControl5);
@@ -349,6 +353,8 @@ namespace Torvoza.Eip
             // splitContainerControl3
             // 
             this.splitContainerControl3.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.splitContainerControl3.Size = new System.Drawing.Size(386, 236);
+            this.splitContainerControl3.SplitterPosition = 220;
             this.splitContainerControl3.Horizontal = true;
             this.splitContainerControl3.Name = "splitContainerControl3";
             this.splitContainerControl3.Panel1.Controls.Add(this.dgCustomerCredit);

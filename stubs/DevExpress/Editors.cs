@@ -418,6 +418,13 @@ namespace DevExpress.XtraEditors
     public class SplitContainerControl : SplitContainer
     {
         private SplitPanelVisibility visibility;
+        private int position;
+
+        public SplitContainerControl()
+        {
+            FixedPanel = FixedPanel.Panel1;
+            SplitterMoved += (sender, e) => position = SplitterDistance;
+        }
 
         public bool Horizontal
         {
@@ -436,10 +443,26 @@ namespace DevExpress.XtraEditors
             }
         }
 
+        /// <summary>Panel1 的大小；在容器放得下时生效，之后尺寸改变仍保持</summary>
         public int SplitterPosition
         {
             get { return SplitterDistance; }
-            set { SplitterDistance = value; }
+            set
+            {
+                position = value;
+                ApplyPosition();
+            }
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            ApplyPosition();
+        }
+
+        private void ApplyPosition()
+        {
+            if (position > 0 && position <= (Horizontal ? Width : Height) - SplitterWidth - Panel2MinSize) SplitterDistance = position;
         }
     }
 
