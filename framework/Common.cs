@@ -51,9 +51,8 @@ namespace Torvoza.Common
         /// </summary>
         public static DataSet GetDataTableDataSet(DataTable table)
         {
-            if (table == null) return null;
             DataSet result = new DataSet();
-            result.Tables.Add(table.DataSet == null ? table : table.Copy());
+            result.Tables.Add(table);
             return result;
         }
 

@@ -46,7 +46,6 @@ namespace Torvoza.Controls
         {
             DataGridView grid = new DataGridView
             {
-                Name = "Grid",
                 Dock = DockStyle.Fill,
                 AllowUserToAddRows = false,
                 AllowUserToDeleteRows = false,
@@ -102,7 +101,7 @@ namespace Torvoza.Controls
         public static Control NewFilterBox(DataGridView grid, string caption, string fieldName, string text)
         {
             Panel panel = new Panel { Dock = DockStyle.Top, Height = 30 };
-            TextBox box = new TextBox { Name = "FilterBox", Left = 90, Top = 4, Width = 200, Text = text };
+            TextBox box = new TextBox { Left = 90, Top = 4, Width = 200, Text = text };
             box.TextChanged += (sender, e) => Filter(grid, fieldName, box.Text);
             panel.Controls.Add(new Label { Text = caption, Left = 4, Top = 7, Width = 84 });
             panel.Controls.Add(box);
@@ -115,7 +114,7 @@ namespace Torvoza.Controls
         public static void AddButtons(System.Windows.Forms.Form form, Action onOK)
         {
             FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34, FlowDirection = FlowDirection.RightToLeft };
-            Button cancel = new Button { Name = "Cancel", Text = "取消", DialogResult = DialogResult.Cancel };
+            Button cancel = new Button { Text = "取消", DialogResult = DialogResult.Cancel };
             Button ok = new Button { Name = "OK", Text = "确定" };
             ok.Click += (sender, e) => onOK();
             panel.Controls.Add(cancel);
@@ -204,7 +203,7 @@ namespace Torvoza.Controls
         public void SetValue(object value)
         {
             string text = ConvertService.ConvertToString(value);
-            SelectRow(DataSource == null ? null : DataSource.Rows.Cast<DataRow>().FirstOrDefault(r => ConvertService.ConvertToString(r[ValueMember]) == text));
+            SelectRow(DataSource.Rows.Cast<DataRow>().FirstOrDefault(r => ConvertService.ConvertToString(r[ValueMember]) == text));
         }
 
         private void SelectRow(DataRow row)
@@ -215,15 +214,13 @@ namespace Torvoza.Controls
 
         private void ShowSelect()
         {
-            if (DataSource == null) return;
-            int filterIndex = Array.IndexOf(FieldCaptionList, FilterCaption);
             using (SelectFormEx form = new SelectFormEx())
             {
                 form.Text = FilterCaption;
                 form.FilterTable = DataSource;
                 form.FieldList = FieldList;
                 form.FieldCaptionList = FieldCaptionList;
-                form.FilterFieldID = filterIndex >= 0 ? FieldList[filterIndex] : "";
+                form.FilterFieldID = FieldList[Array.IndexOf(FieldCaptionList, FilterCaption)];
                 form.FilterTagID = FilterCaption;
                 form.FilterValueID = "";
                 if (form.ShowDialog(FindForm()) == DialogResult.OK) SelectRow(form.DataRowReturn);
@@ -285,19 +282,15 @@ namespace Torvoza.Controls
         {
             if (string.IsNullOrEmpty(Text)) Text = ModuleName;
             Size = new Size(640, 460);
-            string[] fields = FieldList.Where(f => FilterTable.Columns.Contains(f)).ToArray();
-            grid = ListGrid.NewGrid(fields.Select(f => FieldCaptionList[Array.IndexOf(FieldList, f)]), false);
+            grid = ListGrid.NewGrid(FieldCaptionList, false);
             foreach (DataRow row in FilterTable.Rows)
             {
-                ListGrid.AddRow(grid, row, fields.Select(f => row[f]), null);
+                ListGrid.AddRow(grid, row, FieldList.Select(f => row[f]), null);
             }
             grid.CellDoubleClick += (sender, args) => ReturnRow();
             Controls.Add(grid);
-            if (!string.IsNullOrEmpty(FilterFieldID) && FilterTable.Columns.Contains(FilterFieldID))
-            {
-                Controls.Add(ListGrid.NewFilterBox(grid, FilterTagID, FilterFieldID, FilterValueID ?? ""));
-                ListGrid.Filter(grid, FilterFieldID, FilterValueID ?? "");
-            }
+            Controls.Add(ListGrid.NewFilterBox(grid, FilterTagID, FilterFieldID, FilterValueID));
+            ListGrid.Filter(grid, FilterFieldID, FilterValueID);
             ListGrid.AddButtons(this, ReturnRow);
             base.OnLoad(e);
         }
@@ -347,12 +340,11 @@ namespace Torvoza.Controls
             GridControl grid = new GridControl { Dock = DockStyle.Fill };
             GridView view = new GridView();
             grid.MainView = view;
-            string[] fields = (FieldListStrings ?? "").Split(',');
-            string[] captions = (FieldCaptionListStrings ?? "").Split(',');
+            string[] fields = FieldListStrings.Split(',');
+            string[] captions = FieldCaptionListStrings.Split(',');
             for (int i = 0; i < fields.Length; i++)
             {
-                view.Columns.Add(new GridColumn { FieldName = fields[i], Caption = i < captions.Length ? captions[i] : fields[i], Visible = true, VisibleIndex = i });
-                view.Columns[fields[i]].OptionsColumn.AllowEdit = false;
+                view.Columns.Add(new GridColumn { FieldName = fields[i], Caption = captions[i], OptionsColumn = { AllowEdit = false } });
             }
             grid.DataSource = DataTable;
             Controls.Add(grid);
@@ -382,7 +374,7 @@ namespace Torvoza.Controls
             set
             {
                 dataSource = value;
-                if (value != null && !value.Columns.Contains(SelColName)) value.Columns.Add(new DataColumn(SelColName, typeof(bool)) { DefaultValue = false });
+                value.Columns.Add(new DataColumn(SelColName, typeof(bool)) { DefaultValue = false });
             }
         }
 
@@ -437,7 +429,6 @@ namespace Torvoza.Controls
         /// </summary>
         public ButtonEditCheckedMultiSelect()
         {
-            SelectProperties = new CheckedMultiSelectProperties();
             ButtonClick += (sender, e) =>
             {
                 if (e.Button.Index == 0) ShowCheckList();
@@ -469,9 +460,8 @@ namespace Torvoza.Controls
         private void ShowCheckList()
         {
             CheckedMultiSelectProperties p = SelectProperties;
-            if (p.DataSource == null) return;
-            string[] columns = (p.VisibleColumns ?? p.DataSource.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList()).Where(c => c != p.SelColName).ToArray();
-            DataGridView grid = ListGrid.NewGrid(columns.Select(c => p.DataSourceCaptions != null && p.DataSourceCaptions.ContainsKey(c) ? p.DataSourceCaptions[c] : c), true);
+            string[] columns = p.VisibleColumns.Where(c => c != p.SelColName).ToArray();
+            DataGridView grid = ListGrid.NewGrid(columns.Select(c => p.DataSourceCaptions[c]), true);
             foreach (DataRow row in p.DataSource.Rows)
             {
                 ListGrid.AddRow(grid, row, columns.Select(c => row[c]), ConvertService.ConvertToBool(row[p.SelColName]));
@@ -513,23 +503,22 @@ namespace Torvoza.Controls
         public DataTable OutputItemData { get; set; }
 
         /// <summary>
-        /// 已选子项目；未选时为空表（无项目数据时为 null）
+        /// 已选子项目；未选时为空表
         /// </summary>
         public DataTable OutputItemSelectedData
         {
-            get { return selectedData ?? (OutputItemData == null ? null : OutputItemData.Clone()); }
+            get { return selectedData ?? OutputItemData.Clone(); }
             set
             {
                 selectedData = value;
-                Text = value == null ? "" : string.Join(",", value.Rows.Cast<DataRow>().Select(r => ConvertService.ConvertToString(r["Caption"])));
+                Text = string.Join(",", value.Rows.Cast<DataRow>().Select(r => ConvertService.ConvertToString(r["Caption"])));
             }
         }
 
         private void ShowCheckList()
         {
-            if (OutputItemData == null) return;
             List<DataRow> items = OutputItemData.Rows.Cast<DataRow>().Where(r => ConvertService.ConvertToString(r["ParentID"]) != "0").ToList();
-            HashSet<string> selectedIDs = new HashSet<string>(selectedData == null ? new string[0] : selectedData.Rows.Cast<DataRow>().Select(r => ConvertService.ConvertToString(r["ID"])));
+            HashSet<string> selectedIDs = new HashSet<string>(OutputItemSelectedData.Rows.Cast<DataRow>().Select(r => ConvertService.ConvertToString(r["ID"])));
             DataGridView grid = ListGrid.NewGrid(new string[] { "分组", "项目" }, true);
             foreach (DataRow parent in OutputItemData.Rows.Cast<DataRow>().Where(r => ConvertService.ConvertToString(r["ParentID"]) == "0"))
             {

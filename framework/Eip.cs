@@ -81,12 +81,7 @@ namespace Torvoza.Eip
         {
             for (int i = 1; i <= maxSizeCount; i++)
             {
-                GridColumn column = view.Columns["S" + i];
-                if (column == null) continue;
-                bool hasSize = i <= sizeList.Length;
-                column.Caption = hasSize ? sizeList[i - 1] : " ";
-                if (hideBlank) column.Visible = hasSize;
-                if (readOnlyBlank) column.OptionsColumn.AllowEdit = hasSize;
+                view.Columns["S" + i].Caption = i <= sizeList.Length ? sizeList[i - 1] : " ";
             }
         }
 
@@ -111,32 +106,28 @@ namespace Torvoza.Eip
             object[] mark;
             if (!cancelMarks.TryGetValue(view, out mark))
             {
-                mark = new object[4];
+                mark = new object[3];
                 cancelMarks.Add(view, mark);
                 view.RowCellStyle += (sender, e) => DrawCancelCell(view, mark, e);
             }
             mark[0] = cancelTable;
             mark[1] = isHorizontal;
-            mark[2] = excludeColumns ?? new List<string>();
-            mark[3] = backColor is Color ? backColor : Color.LightGray;
+            mark[2] = excludeColumns;
         }
 
         private static void DrawCancelCell(GridView view, object[] mark, RowCellStyleEventArgs e)
         {
-            DataTable cancelTable = (DataTable)mark[0];
             DataRow row = view.GetDataRow(e.RowHandle);
-            if (cancelTable == null || row == null || e.Column == null) return;
             string fieldName = e.Column.FieldName;
             if ((bool)mark[1])
             {
-                if (((List<string>)mark[2]).Contains(fieldName) || !row.Table.Columns.Contains(fieldName)) return;
+                if (((List<string>)mark[2]).Contains(fieldName)) return;
                 fieldName = ConvertService.ConvertToString(row["FieldName"]);
             }
             else if (!IsSizeColumn(fieldName)) return;
-            string[] keys = new string[] { "Goods_No", "ColorID", "Long" }.Where(k => cancelTable.Columns.Contains(k) && row.Table.Columns.Contains(k)).ToArray();
-            bool isCancel = cancelTable.Rows.Cast<DataRow>().Any(r => ConvertService.ConvertToString(r["FieldName"]) == fieldName
-                && keys.All(k => ConvertService.ConvertToString(r[k]).Trim() == ConvertService.ConvertToString(row[k]).Trim()));
-            if (isCancel) e.Appearance.BackColor = (Color)mark[3];
+            bool isCancel = ((DataTable)mark[0]).Rows.Cast<DataRow>().Any(r => ConvertService.ConvertToString(r["FieldName"]) == fieldName
+                && new[] { "Goods_No", "ColorID", "Long" }.All(k => ConvertService.ConvertToString(r[k]).Trim() == ConvertService.ConvertToString(row[k]).Trim()));
+            if (isCancel) e.Appearance.BackColor = Color.LightGray;
         }
 
         /// <summary>
@@ -156,11 +147,11 @@ namespace Torvoza.Eip
         /// </summary>
         public static void AddFilter(string fieldName, object value, DataTable table)
         {
-            table.Rows.Add(fieldName, value ?? DBNull.Value);
+            table.Rows.Add(fieldName, value);
         }
 
         /// <summary>
-        /// 条件数据集转为一张表（TableName, ColumnName, RowIndex, Value）
+        /// 条件数据集转为一张表（TableName, ColumnName, RowIndex, Value；RowIndex -1 记录列）
         /// </summary>
         public static DataTable GetConditionDataSetToTable(DataSet ds, bool withColumns)
         {
@@ -173,7 +164,7 @@ namespace Torvoza.Eip
             {
                 foreach (DataColumn column in table.Columns)
                 {
-                    if (withColumns) result.Rows.Add(table.TableName, column.ColumnName, -1, null);
+                    result.Rows.Add(table.TableName, column.ColumnName, -1, null);
                     for (int i = 0; i < table.Rows.Count; i++)
                     {
                         object value = table.Rows[i][column];
@@ -217,7 +208,7 @@ namespace Torvoza.Eip
         /// </summary>
         public static void ShowMessage(string text, string caption)
         {
-            XtraMessageBox.Show(text, string.IsNullOrEmpty(caption) ? LanguageManager.GetLanguage("Common", "Message") : caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            XtraMessageBox.Show(text, LanguageManager.GetLanguage("Common", "Message"), MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         /// <summary>
@@ -233,11 +224,6 @@ namespace Torvoza.Eip
             }
             Type formType = Assembly.LoadFrom(path).GetType(formTypeName, true);
             Form form = (Form)formType.GetConstructor(types).Invoke(args);
-            if (isModal)
-            {
-                form.ShowDialog();
-                return;
-            }
             if (mdiParent != null) form.MdiParent = mdiParent;
             form.Show();
         }

@@ -33,18 +33,10 @@ namespace Torvoza.Eip.Controls
             this.conditionName = conditionName;
             this.conditionID = conditionID;
             this.conditionCaption = conditionCaption;
-            MultiSelect = true;
             grid = ListGrid.NewGrid(new string[] { keyCaption, nameCaption }, true);
-            grid.CellValueChanged += Grid_CellValueChanged;
-            grid.CurrentCellDirtyStateChanged += (sender, e) => grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
             Controls.Add(grid);
             Controls.Add(ListGrid.NewFilterBox(grid, "过滤", keyField, ""));
         }
-
-        /// <summary>
-        /// 是否多选
-        /// </summary>
-        public bool MultiSelect { get; set; }
 
         /// <summary>
         /// 预设已选条件
@@ -52,7 +44,7 @@ namespace Torvoza.Eip.Controls
         public void SetFilterValue(DataSet ds)
         {
             string keyTable = conditionName + "$" + conditionID + "$";
-            chosenKeys = ds != null && ds.Tables.Contains(keyTable)
+            chosenKeys = ds.Tables.Contains(keyTable)
                 ? ds.Tables[keyTable].Rows.Cast<DataRow>().Select(r => ConvertService.ConvertToString(r[0])).ToList()
                 : new List<string>();
             foreach (DataGridViewRow row in grid.Rows)
@@ -97,15 +89,6 @@ namespace Torvoza.Eip.Controls
                 ListGrid.AddRow(grid, row, new object[] { row[keyField], row[nameField] }, chosenKeys.Contains(ConvertService.ConvertToString(row[keyField])));
             }
             isLoaded = true;
-        }
-
-        private void Grid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
-        {
-            if (MultiSelect || e.ColumnIndex != 0 || e.RowIndex < 0 || !true.Equals(grid.Rows[e.RowIndex].Cells[0].Value)) return;
-            foreach (DataGridViewRow row in grid.Rows)
-            {
-                if (row.Index != e.RowIndex) row.Cells[0].Value = false;
-            }
         }
     }
 
@@ -161,7 +144,6 @@ namespace Torvoza.Eip.Controls
             get { return queryControl; }
             set
             {
-                if (queryControl != null) Controls.Remove(queryControl);
                 queryControl = value;
                 value.Dock = DockStyle.Fill;
                 Controls.Add(value);
@@ -170,7 +152,7 @@ namespace Torvoza.Eip.Controls
         }
 
         /// <summary>
-        /// 是否多选
+        /// 是否多选（列表总是多选）
         /// </summary>
         public bool IsMultiSelect { get; set; }
 
@@ -184,11 +166,7 @@ namespace Torvoza.Eip.Controls
         /// </summary>
         protected override void OnVisibleChanged(EventArgs e)
         {
-            if (Visible)
-            {
-                queryControl.MultiSelect = IsMultiSelect;
-                if (QueryCondition != null) queryControl.SetFilterValue(QueryCondition);
-            }
+            if (Visible && QueryCondition != null) queryControl.SetFilterValue(QueryCondition);
             base.OnVisibleChanged(e);
         }
     }
@@ -219,7 +197,7 @@ namespace Torvoza.Eip.Controls
         public FormSelect FormSelect { get; set; }
 
         /// <summary>
-        /// 是否单选
+        /// 是否单选（列表总是多选）
         /// </summary>
         public bool IsSingleSelect { get; set; }
 
@@ -243,9 +221,7 @@ namespace Torvoza.Eip.Controls
 
         private void ShowSelect()
         {
-            if (FormSelect == null) return;
             FormSelect.Text = Caption;
-            FormSelect.IsMultiSelect = !IsSingleSelect;
             FormSelect.QueryCondition = conditionData;
             if (FormSelect.ShowDialog(FindForm()) == DialogResult.OK) ResetDisplayText(FormSelect.QueryControl.GetConditionData());
         }

@@ -9,8 +9,6 @@ namespace DevExpress.XtraBars
 {
     public class BarManager : Component
     {
-        public BarManager() { }
-
         public BarManager(IContainer container) { container.Add(this); }
 
         public Control Form { get; set; }
@@ -20,19 +18,14 @@ namespace DevExpress.XtraBars
 
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
-    public class ItemClickEventArgs : EventArgs
-    {
-        public ItemClickEventArgs(BarItem item) { Item = item; }
-
-        public BarItem Item { get; }
-    }
+    public class ItemClickEventArgs : EventArgs { }
 
     public class BarItem : Component
     {
         public string Caption { get; set; } = "";
         public event ItemClickEventHandler ItemClick;
 
-        public void PerformClick() => ItemClick?.Invoke(this, new ItemClickEventArgs(this));
+        public void PerformClick() => ItemClick?.Invoke(this, new ItemClickEventArgs());
     }
 
     public class BarButtonItem : BarItem { }
@@ -42,8 +35,6 @@ namespace DevExpress.XtraBars
     {
         private readonly List<BarItem> items = new List<BarItem>();
         private readonly ContextMenuStrip strip = new ContextMenuStrip();
-
-        public PopupMenu() { }
 
         public PopupMenu(IContainer container) { container.Add(this); }
 

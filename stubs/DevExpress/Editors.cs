@@ -1,6 +1,5 @@
 // Stand-in for DevExpress XtraEditors, written on WinForms.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -9,39 +8,27 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum ButtonPredefines { Ellipsis, Combo, Glyph, Plus, Minus, Delete, OK, Close, Search }
+    public enum ButtonPredefines { Ellipsis, Combo }
 
     /// <summary>编辑框右侧按钮</summary>
     public class EditorButton
     {
         internal EditorButtonCollection Owner;
 
-        public EditorButton() { }
-
-        public EditorButton(ButtonPredefines kind) { Kind = kind; }
-
         public ButtonPredefines Kind { get; set; }
-        public string Caption { get; set; } = "";
-        public int Index => Owner == null ? -1 : Owner.IndexOf(this);
+        public int Index => Owner.IndexOf(this);
         public event EventHandler Click;
 
         internal void RaiseClick() => Click?.Invoke(this, EventArgs.Empty);
     }
 
     /// <summary>按钮集合，变更时重新排列按钮</summary>
-    public class EditorButtonCollection : IEnumerable<EditorButton>
+    public class EditorButtonCollection
     {
         private readonly List<EditorButton> list = new List<EditorButton>();
         internal event EventHandler Changed;
 
         public EditorButton this[int index] => list[index];
-        public int Count => list.Count;
-
-        public int Add(EditorButton button)
-        {
-            Insert(list.Count, button);
-            return list.Count - 1;
-        }
 
         public void Insert(int index, EditorButton button)
         {
@@ -50,15 +37,8 @@ namespace DevExpress.XtraEditors.Controls
             Changed?.Invoke(this, EventArgs.Empty);
         }
 
-        public void Clear()
-        {
-            list.Clear();
-            Changed?.Invoke(this, EventArgs.Empty);
-        }
-
         public int IndexOf(EditorButton button) => list.IndexOf(button);
         public IEnumerator<EditorButton> GetEnumerator() => list.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
@@ -77,7 +57,7 @@ namespace DevExpress.XtraEditors.Controls
     {
         public BaseContainerValidateEditorEventArgs(object value) { Value = value; }
 
-        public object Value { get; set; }
+        public object Value { get; }
         public bool Valid { get; set; } = true;
         public string ErrorText { get; set; } = "";
     }
@@ -85,35 +65,26 @@ namespace DevExpress.XtraEditors.Controls
 
 namespace DevExpress.XtraEditors.Repository
 {
-    public class RepositoryItem
+    public class RepositoryItemTextEdit
     {
-        internal event EventHandler Changed;
+        internal TextBox Box;
 
-        internal void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
-    }
-
-    public class RepositoryItemTextEdit : RepositoryItem
-    {
-        private TextEditStyles style;
-
+        /// <summary>DisableTextEditor 时文字只读</summary>
         public TextEditStyles TextEditStyle
         {
-            get { return style; }
-            set { style = value; OnChanged(); }
+            get { return Box.ReadOnly ? TextEditStyles.DisableTextEditor : TextEditStyles.Standard; }
+            set { Box.ReadOnly = value == TextEditStyles.DisableTextEditor; }
         }
     }
 
     public class RepositoryItemButtonEdit : RepositoryItemTextEdit
     {
-        public RepositoryItemButtonEdit() { Buttons.Add(new EditorButton(ButtonPredefines.Ellipsis)); }
+        public RepositoryItemButtonEdit() { Buttons.Insert(0, new EditorButton()); }
 
         public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
-        public event ButtonPressedEventHandler ButtonClick;
-
-        internal void RaiseButtonClick(object sender, ButtonPressedEventArgs e) => ButtonClick?.Invoke(sender, e);
     }
 
-    public class RepositoryItemComboBox : RepositoryItem
+    public class RepositoryItemComboBox
     {
         internal RepositoryItemComboBox(ComboBox box) { Items = box.Items; }
 
@@ -123,11 +94,9 @@ namespace DevExpress.XtraEditors.Repository
 
 namespace DevExpress.XtraEditors
 {
-    public enum SplitPanelVisibility { Both, Panel1, Panel2 }
+    public enum SplitPanelVisibility { Panel1, Panel2 }
 
-    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
-
-    public class XtraForm : Form { }
+    public enum TextEditStyles { Standard, DisableTextEditor }
 
     /// <summary>编辑器基类：EditValue 读写显示的值</summary>
     public class BaseEdit : Control
@@ -138,18 +107,6 @@ namespace DevExpress.XtraEditors
             set { Text = IsEmpty(value) ? "" : value.ToString(); }
         }
 
-        public event EventHandler EditValueChanged;
-
-        public override string Text
-        {
-            get { return base.Text; }
-            set { base.Text = value; }
-        }
-
-        protected override Size DefaultSize => new Size(100, 20);
-
-        protected void OnEditValueChanged() => EditValueChanged?.Invoke(this, EventArgs.Empty);
-
         internal static bool IsEmpty(object value) => value == null || value is DBNull;
     }
 
@@ -157,17 +114,18 @@ namespace DevExpress.XtraEditors
     public class TextEdit : BaseEdit
     {
         protected readonly TextBox Box = new TextBox { Dock = DockStyle.Fill };
-        private readonly RepositoryItemTextEdit properties;
 
         public TextEdit()
         {
-            properties = CreateProperties();
-            properties.Changed += (s, e) => ApplyStyle();
+            Properties = CreateProperties();
+            Properties.Box = Box;
             Controls.Add(Box);
-            Box.TextChanged += (s, e) => { OnTextChanged(e); OnEditValueChanged(); };
+            Box.TextChanged += (s, e) => EditValueChanged?.Invoke(this, e);
         }
 
-        public RepositoryItemTextEdit Properties => properties;
+        public RepositoryItemTextEdit Properties { get; }
+
+        public event EventHandler EditValueChanged;
 
         public override string Text
         {
@@ -176,12 +134,6 @@ namespace DevExpress.XtraEditors
         }
 
         protected virtual RepositoryItemTextEdit CreateProperties() => new RepositoryItemTextEdit();
-
-        private void ApplyStyle()
-        {
-            Box.Visible = properties.TextEditStyle != TextEditStyles.HideTextEditor;
-            Box.ReadOnly = properties.TextEditStyle == TextEditStyles.DisableTextEditor;
-        }
     }
 
     /// <summary>多行文本框</summary>
@@ -192,14 +144,11 @@ namespace DevExpress.XtraEditors
             Box.Multiline = true;
             Box.ScrollBars = ScrollBars.Vertical;
         }
-
-        protected override Size DefaultSize => new Size(100, 96);
     }
 
     /// <summary>带按钮的文本框：每个 EditorButton 一个小按钮</summary>
     public class ButtonEdit : TextEdit
     {
-        private static readonly string[] Glyphs = { "…", "▼", "", "+", "-", "×", "OK", "×", "?" };
         private readonly List<Button> buttons = new List<Button>();
 
         public ButtonEdit()
@@ -215,9 +164,7 @@ namespace DevExpress.XtraEditors
         /// <summary>同用户点击按钮：先 ButtonClick，再按钮自身的 Click</summary>
         public void PerformClick(EditorButton button)
         {
-            var e = new ButtonPressedEventArgs(button);
-            Properties.RaiseButtonClick(this, e);
-            ButtonClick?.Invoke(this, e);
+            ButtonClick?.Invoke(this, new ButtonPressedEventArgs(button));
             button.RaiseClick();
         }
 
@@ -229,7 +176,7 @@ namespace DevExpress.XtraEditors
             buttons.Clear();
             foreach (EditorButton eb in Properties.Buttons)
             {
-                var b = new Button { Dock = DockStyle.Right, Width = 22, Padding = Padding.Empty, Font = new Font(FontFamily.GenericSansSerif, 8f), Text = eb.Caption != "" ? eb.Caption : Glyphs[(int)eb.Kind], TabStop = false };
+                var b = new Button { Dock = DockStyle.Right, Width = 22, Padding = Padding.Empty, Font = new Font(FontFamily.GenericSansSerif, 8f), Text = eb.Kind == ButtonPredefines.Combo ? "▼" : "…", TabStop = false };
                 EditorButton target = eb;
                 b.Click += (s, e) => PerformClick(target);
                 buttons.Add(b);
@@ -247,7 +194,6 @@ namespace DevExpress.XtraEditors
         {
             Properties = new RepositoryItemComboBox(box);
             Controls.Add(box);
-            box.TextChanged += (s, e) => { OnTextChanged(e); OnEditValueChanged(); };
         }
 
         public RepositoryItemComboBox Properties { get; }
@@ -268,7 +214,7 @@ namespace DevExpress.XtraEditors
         public DateEdit()
         {
             Controls.Add(picker);
-            picker.ValueChanged += (s, e) => { SetEmpty(false); OnEditValueChanged(); };
+            picker.ValueChanged += (s, e) => SetEmpty(false);
         }
 
         public DateTime DateTime
@@ -282,26 +228,9 @@ namespace DevExpress.XtraEditors
             get { return empty ? null : (object)picker.Value; }
             set
             {
-                if (IsEmpty(value))
-                {
-                    SetEmpty(true);
-                    OnEditValueChanged();
-                }
-                else
-                {
-                    DateTime d = Convert.ToDateTime(value);
-                    bool same = d == picker.Value;
-                    SetEmpty(false);
-                    picker.Value = d;
-                    if (same) OnEditValueChanged();
-                }
+                SetEmpty(IsEmpty(value));
+                if (!empty) picker.Value = Convert.ToDateTime(value);
             }
-        }
-
-        public override string Text
-        {
-            get { return empty ? "" : picker.Value.ToString("yyyy-MM-dd"); }
-            set { EditValue = string.IsNullOrEmpty(value) ? null : value; }
         }
 
         private void SetEmpty(bool value)
@@ -319,7 +248,7 @@ namespace DevExpress.XtraEditors
         public CheckEdit()
         {
             Controls.Add(box);
-            box.CheckedChanged += (s, e) => { CheckedChanged?.Invoke(this, e); OnEditValueChanged(); };
+            box.CheckedChanged += (s, e) => CheckedChanged?.Invoke(this, e);
         }
 
         public bool Checked
@@ -333,11 +262,7 @@ namespace DevExpress.XtraEditors
         public override object EditValue
         {
             get { return box.Checked; }
-            set
-            {
-                string s = IsEmpty(value) ? "" : value.ToString().Trim();
-                box.Checked = s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
-            }
+            set { box.Checked = true.Equals(value); }
         }
 
         public override string Text
@@ -345,8 +270,6 @@ namespace DevExpress.XtraEditors
             get { return box.Text; }
             set { box.Text = value; }
         }
-
-        protected override Size DefaultSize => new Size(75, 19);
     }
 
     /// <summary>数字框：Value 为 decimal，EditValue 转换所给的值</summary>
@@ -354,11 +277,7 @@ namespace DevExpress.XtraEditors
     {
         private readonly NumericUpDown box = new NumericUpDown { Dock = DockStyle.Fill, DecimalPlaces = 2, Minimum = -1000000000, Maximum = 1000000000 };
 
-        public SpinEdit()
-        {
-            Controls.Add(box);
-            box.ValueChanged += (s, e) => OnEditValueChanged();
-        }
+        public SpinEdit() { Controls.Add(box); }
 
         public decimal Value
         {
@@ -370,12 +289,6 @@ namespace DevExpress.XtraEditors
         {
             get { return box.Value; }
             set { box.Value = IsEmpty(value) || value.ToString().Trim() == "" ? 0 : Convert.ToDecimal(value); }
-        }
-
-        public override string Text
-        {
-            get { return box.Text; }
-            set { EditValue = value; }
         }
     }
 
@@ -393,16 +306,8 @@ namespace DevExpress.XtraEditors
         public Image Image
         {
             get { return box.Image; }
-            set { box.Image = value; OnEditValueChanged(); }
+            set { box.Image = value; }
         }
-
-        public override object EditValue
-        {
-            get { return Image; }
-            set { Image = value as Image; }
-        }
-
-        protected override Size DefaultSize => new Size(100, 96);
     }
 
     public class SimpleButton : Button { }
@@ -417,7 +322,6 @@ namespace DevExpress.XtraEditors
     /// <summary>分隔面板：Horizontal 为 true 时左右排列</summary>
     public class SplitContainerControl : SplitContainer
     {
-        private SplitPanelVisibility visibility;
         private int position;
 
         public SplitContainerControl()
@@ -434,10 +338,9 @@ namespace DevExpress.XtraEditors
 
         public SplitPanelVisibility PanelVisibility
         {
-            get { return visibility; }
+            get { return Panel1Collapsed ? SplitPanelVisibility.Panel2 : SplitPanelVisibility.Panel1; }
             set
             {
-                visibility = value;
                 Panel1Collapsed = value == SplitPanelVisibility.Panel2;
                 Panel2Collapsed = value == SplitPanelVisibility.Panel1;
             }
@@ -479,58 +382,25 @@ namespace DevExpress.XtraEditors
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             var flow = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(8) };
             var label = new Label { Text = text, AutoSize = true, MaximumSize = new Size(420, 0), Padding = new Padding(12, 16, 12, 16), Dock = DockStyle.Fill };
-            Icon sysIcon = icon == MessageBoxIcon.Question ? SystemIcons.Question : icon == MessageBoxIcon.Information ? SystemIcons.Information
-                : icon == MessageBoxIcon.Warning ? SystemIcons.Warning : icon == MessageBoxIcon.Error ? SystemIcons.Error : null;
+            Icon sysIcon = icon == MessageBoxIcon.Question ? SystemIcons.Question : SystemIcons.Information;
             Controls.Add(label);
-            if (sysIcon != null) Controls.Add(new PictureBox { Image = sysIcon.ToBitmap(), Dock = DockStyle.Left, Width = 48, SizeMode = PictureBoxSizeMode.CenterImage });
+            Controls.Add(new PictureBox { Image = sysIcon.ToBitmap(), Dock = DockStyle.Left, Width = 48, SizeMode = PictureBoxSizeMode.CenterImage });
             Controls.Add(flow);
-            DialogResult[] results = ResultsOf(buttons);
+            DialogResult[] results = buttons == MessageBoxButtons.YesNo ? new[] { DialogResult.Yes, DialogResult.No } : new[] { DialogResult.OK };
             for (int i = results.Length - 1; i >= 0; i--)
             {
-                var b = new Button { Name = results[i].ToString(), Text = CaptionOf(results[i]), DialogResult = results[i] };
+                var b = new Button { Name = results[i].ToString(), Text = results[i] == DialogResult.Yes ? "是" : results[i] == DialogResult.No ? "否" : "确定", DialogResult = results[i] };
                 flow.Controls.Add(b);
-                if (i == (int)defaultButton / 256 || i == 0 && (int)defaultButton / 256 >= results.Length) AcceptButton = b;
-                if (results[i] == DialogResult.Cancel) CancelButton = b;
+                if (i == (int)defaultButton / 256) AcceptButton = b;
             }
-            ControlBox = CancelButton != null || results.Length == 1;
-            Shown += (s, e) => ((Button)AcceptButton)?.Focus();
-        }
-
-        private static DialogResult[] ResultsOf(MessageBoxButtons buttons)
-        {
-            switch (buttons)
-            {
-                case MessageBoxButtons.OKCancel: return new[] { DialogResult.OK, DialogResult.Cancel };
-                case MessageBoxButtons.AbortRetryIgnore: return new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore };
-                case MessageBoxButtons.YesNoCancel: return new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel };
-                case MessageBoxButtons.YesNo: return new[] { DialogResult.Yes, DialogResult.No };
-                case MessageBoxButtons.RetryCancel: return new[] { DialogResult.Retry, DialogResult.Cancel };
-                default: return new[] { DialogResult.OK };
-            }
-        }
-
-        private static string CaptionOf(DialogResult r)
-        {
-            switch (r)
-            {
-                case DialogResult.OK: return "确定";
-                case DialogResult.Cancel: return "取消";
-                case DialogResult.Yes: return "是";
-                case DialogResult.No: return "否";
-                case DialogResult.Abort: return "中止";
-                case DialogResult.Retry: return "重试";
-                default: return "忽略";
-            }
+            ControlBox = results.Length == 1;
+            Shown += (s, e) => ((Button)AcceptButton).Focus();
         }
     }
 
     /// <summary>模态消息框，返回所按按钮的 DialogResult</summary>
     public static class XtraMessageBox
     {
-        public static DialogResult Show(string text) => Show(text, "", MessageBoxButtons.OK, MessageBoxIcon.None);
-
-        public static DialogResult Show(string text, string caption) => Show(text, caption, MessageBoxButtons.OK, MessageBoxIcon.None);
-
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
             => Show(text, caption, buttons, icon, MessageBoxDefaultButton.Button1);
 

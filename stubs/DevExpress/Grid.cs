@@ -34,14 +34,14 @@ namespace DevExpress.XtraGrid
         {
             Controls.Add(Grid);
             Controls.Add(Footer);
-            Grid.CellValueNeeded += (s, e) => e.Value = mainView?.GetRowCellValue(e.RowIndex, Col(e.ColumnIndex).FieldName);
+            Grid.CellValueNeeded += (s, e) => e.Value = mainView.GetRowCellValue(e.RowIndex, Col(e.ColumnIndex).FieldName);
             Grid.CellValuePushed += (s, e) => mainView.SetFocusedValue(e.Value);
             Grid.CellParsing += (s, e) => e.ParsingApplied = true;
             Grid.CellFormatting += OnCellFormatting;
             Grid.CellBeginEdit += (s, e) => { SyncFocus(e.RowIndex, e.ColumnIndex); e.Cancel = !mainView.CanEdit(Col(e.ColumnIndex)); };
             Grid.CellClick += (s, e) => { if (e.RowIndex >= 0 && e.ColumnIndex >= 0) SyncFocus(e.RowIndex, e.ColumnIndex); };
             Grid.CurrentCellChanged += (s, e) => { if (Grid.ContainsFocus && Grid.CurrentCell != null) SyncFocus(Grid.CurrentCell.RowIndex, Grid.CurrentCell.ColumnIndex); };
-            Grid.HandleCreated += (s, e) => Grid.BeginInvoke((Action)(() => mainView?.ShowFocus()));
+            Grid.HandleCreated += (s, e) => Grid.BeginInvoke((Action)mainView.ShowFocus);
             Grid.Scroll += (s, e) => Footer.Invalidate();
             Grid.ColumnWidthChanged += (s, e) => Footer.Invalidate();
             Footer.Paint += OnFooterPaint;
@@ -53,9 +53,9 @@ namespace DevExpress.XtraGrid
             set
             {
                 dataSource = value;
-                mainView?.Bind(value as DataTable);
+                mainView.Bind(value as DataTable);
                 DataSourceChanged?.Invoke(this, EventArgs.Empty);
-                mainView?.SyncRows();
+                mainView.SyncRows();
             }
         }
 
@@ -71,8 +71,6 @@ namespace DevExpress.XtraGrid
             }
         }
 
-        protected override Size DefaultSize => new Size(400, 200);
-
         internal void UpdateFooter()
         {
             Footer.Visible = mainView.Columns.Any(c => c.SummaryItem.SummaryType == SummaryItemType.Sum);
@@ -84,7 +82,7 @@ namespace DevExpress.XtraGrid
         /// <summary>用户移动了焦点：同步到视图，随后让表格显示视图的焦点</summary>
         private void SyncFocus(int row, int column)
         {
-            if (Syncing || mainView == null) return;
+            if (Syncing) return;
             Syncing = true;
             mainView.FocusedRowHandle = row;
             mainView.FocusedColumn = Col(column);
@@ -94,7 +92,7 @@ namespace DevExpress.XtraGrid
 
         private void OnCellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            if (mainView == null || e.RowIndex < 0 || e.ColumnIndex < 0) return;
+            if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
             GridColumn column = Col(e.ColumnIndex);
             e.Value = mainView.IsCellMerged(e.RowIndex, column) ? "" : mainView.GetRowCellDisplayText(e.RowIndex, column);
             e.FormattingApplied = true;
@@ -105,10 +103,9 @@ namespace DevExpress.XtraGrid
 
         private void OnFooterPaint(object sender, PaintEventArgs e)
         {
-            if (mainView == null) return;
             foreach (GridColumn c in mainView.Columns)
             {
-                if (c.SummaryItem.SummaryType != SummaryItemType.Sum || !c.Visible || c.Col.Index < 0) continue;
+                if (c.SummaryItem.SummaryType != SummaryItemType.Sum || !c.Visible) continue;
                 Rectangle r = Grid.GetColumnDisplayRectangle(c.Col.Index, false);
                 if (r.Width == 0) continue;
                 TextRenderer.DrawText(e.Graphics, c.DisplayFormat.Format(c.SummaryItem.SummaryValue), Font, new Rectangle(r.X, 0, r.Width - 2, Footer.Height),
@@ -136,11 +133,11 @@ namespace DevExpress.XtraGrid.Columns
         public SummaryItemType SummaryType
         {
             get { return type; }
-            set { type = value; column.View?.GridControl?.UpdateFooter(); }
+            set { type = value; column.View.GridControl.UpdateFooter(); }
         }
 
         /// <summary>Sum 时为该列可见行之和</summary>
-        public object SummaryValue => type == SummaryItemType.Sum && column.View != null ? column.View.Sum(column) : (object)null;
+        public object SummaryValue => type == SummaryItemType.Sum ? column.View.Sum(column) : (object)null;
     }
 
     /// <summary>表格列</summary>
@@ -162,19 +159,13 @@ namespace DevExpress.XtraGrid.Columns
         public string Caption
         {
             get { return caption; }
-            set { caption = value ?? ""; Col.HeaderText = caption; }
+            set { caption = value; Col.HeaderText = value; }
         }
 
         public bool Visible
         {
             get { return Col.Visible; }
             set { Col.Visible = value; }
-        }
-
-        public int VisibleIndex
-        {
-            get { return Visible ? Col.Index : -1; }
-            set { Visible = value >= 0; }
         }
 
         public int Width
@@ -197,7 +188,6 @@ namespace DevExpress.XtraGrid.Columns
         internal GridColumnCollection(GridView view) { this.view = view; }
 
         public GridColumn this[string fieldName] => list.FirstOrDefault(c => c.FieldName == fieldName);
-        public GridColumn this[int index] => list[index];
         public int Count => list.Count;
 
         public void Clear()
@@ -210,13 +200,6 @@ namespace DevExpress.XtraGrid.Columns
         {
             AddCore(column);
             view.ColumnsChanged();
-        }
-
-        public GridColumn AddField(string fieldName)
-        {
-            var column = new GridColumn { FieldName = fieldName, Caption = fieldName, Name = "col" + fieldName };
-            Add(column);
-            return column;
         }
 
         internal void AddCore(GridColumn column)
@@ -234,29 +217,14 @@ namespace DevExpress.XtraGrid.Views.Base
 {
     public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
 
-    public class FocusedRowChangedEventArgs : EventArgs
-    {
-        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle)
-        {
-            PrevFocusedRowHandle = prevFocusedRowHandle;
-            FocusedRowHandle = focusedRowHandle;
-        }
-
-        public int PrevFocusedRowHandle { get; }
-        public int FocusedRowHandle { get; }
-    }
+    public class FocusedRowChangedEventArgs : EventArgs { }
 
     public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
 
     public class FocusedColumnChangedEventArgs : EventArgs
     {
-        public FocusedColumnChangedEventArgs(GridColumn prevFocusedColumn, GridColumn focusedColumn)
-        {
-            PrevFocusedColumn = prevFocusedColumn;
-            FocusedColumn = focusedColumn;
-        }
+        public FocusedColumnChangedEventArgs(GridColumn focusedColumn) { FocusedColumn = focusedColumn; }
 
-        public GridColumn PrevFocusedColumn { get; }
         public GridColumn FocusedColumn { get; }
     }
 
@@ -264,34 +232,25 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value)
-        {
-            RowHandle = rowHandle;
-            Column = column;
-            Value = value;
-        }
+        public CellValueChangedEventArgs(GridColumn column) { Column = column; }
 
-        public int RowHandle { get; }
         public GridColumn Column { get; }
-        public object Value { get; }
     }
 
     public delegate void CustomColumnDisplayTextEventHandler(object sender, CustomColumnDisplayTextEventArgs e);
 
     public class CustomColumnDisplayTextEventArgs : EventArgs
     {
-        public CustomColumnDisplayTextEventArgs(GridColumn column, object value, string displayText, int listSourceRowIndex)
+        public CustomColumnDisplayTextEventArgs(GridColumn column, object value, string displayText)
         {
             Column = column;
             Value = value;
             DisplayText = displayText;
-            ListSourceRowIndex = listSourceRowIndex;
         }
 
         public GridColumn Column { get; }
         public object Value { get; }
         public string DisplayText { get; set; }
-        public int ListSourceRowIndex { get; }
     }
 }
 
@@ -317,38 +276,23 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class CellMergeEventArgs : EventArgs
     {
-        public CellMergeEventArgs(int rowHandle1, int rowHandle2, GridColumn column, object cellValue1, object cellValue2)
+        public CellMergeEventArgs(int rowHandle1, int rowHandle2, GridColumn column)
         {
             RowHandle1 = rowHandle1;
             RowHandle2 = rowHandle2;
             Column = column;
-            CellValue1 = cellValue1;
-            CellValue2 = cellValue2;
         }
 
         public int RowHandle1 { get; }
         public int RowHandle2 { get; }
         public GridColumn Column { get; }
-        public object CellValue1 { get; }
-        public object CellValue2 { get; }
+        /// <summary>为 true 时不合并</summary>
         public bool Handled { get; set; }
-        public bool Merge { get; set; }
     }
 
     public class GridOptionsView
     {
-        private readonly GridView view;
-        private bool columnAutoWidth = true;
-
-        internal GridOptionsView(GridView view) { this.view = view; }
-
         public bool AllowCellMerge { get; set; }
-
-        public bool ColumnAutoWidth
-        {
-            get { return columnAutoWidth; }
-            set { columnAutoWidth = value; view.ApplyAutoWidth(); }
-        }
     }
 
     /// <summary>
@@ -368,18 +312,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridView()
         {
             Columns = new GridColumnCollection(this);
-            OptionsView = new GridOptionsView(this);
         }
 
-        public GridControl GridControl
-        {
-            get { return grid; }
-            set { value.MainView = this; }
-        }
-
+        public GridControl GridControl => grid;
         public string Name { get; set; } = "";
         public GridColumnCollection Columns { get; }
-        public GridOptionsView OptionsView { get; }
+        public GridOptionsView OptionsView { get; } = new GridOptionsView();
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
         public event FocusedColumnChangedEventHandler FocusedColumnChanged;
@@ -409,14 +347,13 @@ namespace DevExpress.XtraGrid.Views.Grid
             {
                 if (value == focusedColumn) return;
                 PostEditor();
-                GridColumn prev = focusedColumn;
                 focusedColumn = value;
                 ShowFocus();
-                FocusedColumnChanged?.Invoke(this, new FocusedColumnChangedEventArgs(prev, value));
+                FocusedColumnChanged?.Invoke(this, new FocusedColumnChangedEventArgs(value));
             }
         }
 
-        public object FocusedValue => focusedColumn == null ? null : GetFocusedRowCellValue(focusedColumn.FieldName);
+        public object FocusedValue => GetFocusedRowCellValue(focusedColumn.FieldName);
 
         /// <summary>DataView RowFilter 语法的过滤条件</summary>
         public string ActiveFilterString
@@ -424,7 +361,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             get { return filter; }
             set
             {
-                filter = value ?? "";
+                filter = value;
                 if (data != null) data.RowFilter = filter;
                 SyncRows();
             }
@@ -446,7 +383,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public string GetRowCellDisplayText(int rowHandle, GridColumn column)
         {
             object value = GetRowCellValue(rowHandle, column.FieldName);
-            var e = new CustomColumnDisplayTextEventArgs(column, value, column.DisplayFormat.Format(value), rowHandle);
+            var e = new CustomColumnDisplayTextEventArgs(column, value, column.DisplayFormat.Format(value));
             CustomColumnDisplayText?.Invoke(this, e);
             return e.DisplayText;
         }
@@ -464,9 +401,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             if (!OptionsView.AllowCellMerge || rowHandle <= 0 || rowHandle >= RowCount) return false;
             object v1 = GetRowCellValue(rowHandle - 1, column.FieldName), v2 = GetRowCellValue(rowHandle, column.FieldName);
-            var e = new CellMergeEventArgs(rowHandle - 1, rowHandle, column, v1, v2);
+            var e = new CellMergeEventArgs(rowHandle - 1, rowHandle, column);
             CellMerge?.Invoke(this, e);
-            return e.Handled ? e.Merge : Equals(v1, v2);
+            return !e.Handled && Equals(v1, v2);
         }
 
         /// <summary>
@@ -480,7 +417,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             DataColumn dc = row.Table.Columns[focusedColumn.FieldName];
             if (!TryConvert(value, dc.DataType, out object converted)) return false;
             var e = new BaseContainerValidateEditorEventArgs(converted);
-            int handle = focusedRow;
             GridColumn column = focusedColumn;
             committing = true;
             try
@@ -488,7 +424,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 ValidatingEditor?.Invoke(this, e);
                 if (!e.Valid || !TryConvert(e.Value, dc.DataType, out converted)) return false;
                 row[dc] = converted;
-                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(handle, column, converted));
+                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(column));
                 return true;
             }
             finally
@@ -508,27 +444,19 @@ namespace DevExpress.XtraGrid.Views.Grid
             ColumnsChanged();
         }
 
-        public void BestFitColumns()
-        {
-            if (grid != null && grid.Grid.IsHandleCreated && !OptionsView.ColumnAutoWidth) grid.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.DisplayedCells);
-        }
+        /// <summary>列宽总是填满表格（ColumnAutoWidth），无需调整</summary>
+        public void BestFitColumns() => grid.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
 
         /// <summary>提交正在编辑的单元格</summary>
         public void PostEditor()
         {
-            if (grid != null && !committing && grid.Grid.IsCurrentCellInEditMode) grid.Grid.EndEdit();
+            if (!committing && grid.Grid.IsCurrentCellInEditMode) grid.Grid.EndEdit();
         }
 
         public void UpdateCurrentRow()
         {
             PostEditor();
             GetFocusedDataRow()?.EndEdit();
-        }
-
-        public void RefreshData()
-        {
-            SyncRows();
-            grid?.Grid.Invalidate();
         }
 
         internal bool CanEdit(GridColumn column)
@@ -551,7 +479,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         internal void Attach(GridControl control)
         {
             grid = control;
-            ApplyAutoWidth();
             Bind(control.DataSource as DataTable);
             ColumnsChanged();
             SyncRows();
@@ -569,7 +496,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         internal void ColumnsChanged()
         {
             if (!Columns.Contains(focusedColumn)) focusedColumn = null;
-            if (grid == null) return;
             grid.Grid.Columns.Clear();
             grid.Grid.Columns.AddRange(Columns.Select(c => c.Col).ToArray());
             SetGridRows();
@@ -583,18 +509,13 @@ namespace DevExpress.XtraGrid.Views.Grid
             int n = RowCount;
             int handle = n == 0 ? GridControl.InvalidRowHandle : Math.Max(0, Math.Min(focusedRow, n - 1));
             if (handle != focusedRow || GetDataRow(handle) != focusedData) MoveRow(handle);
-            grid?.Footer.Invalidate();
-        }
-
-        internal void ApplyAutoWidth()
-        {
-            if (grid != null) grid.Grid.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
+            grid.Footer.Invalidate();
         }
 
         /// <summary>让表格的当前单元格跟随视图焦点</summary>
         internal void ShowFocus()
         {
-            if (grid == null || grid.Syncing || !grid.Grid.IsHandleCreated || focusedRow < 0 || focusedRow >= grid.Grid.RowCount) return;
+            if (grid.Syncing || !grid.Grid.IsHandleCreated || focusedRow < 0 || focusedRow >= grid.Grid.RowCount) return;
             DataGridViewCell current = grid.Grid.CurrentCell;
             int column = focusedColumn != null && focusedColumn.Visible ? focusedColumn.Col.Index : current?.ColumnIndex ?? -1;
             if (column < 0 || current != null && current.RowIndex == focusedRow && current.ColumnIndex == column) return;
@@ -605,22 +526,21 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         private void MoveRow(int handle)
         {
-            int prev = focusedRow;
             focusedRow = handle;
             focusedData = GetDataRow(handle);
             ShowFocus();
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, handle));
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs());
         }
 
         private void SetGridRows()
         {
-            if (grid != null) grid.Grid.RowCount = grid.Grid.ColumnCount == 0 ? 0 : RowCount;
+            grid.Grid.RowCount = grid.Grid.ColumnCount == 0 ? 0 : RowCount;
         }
 
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (e.ListChangedType != ListChangedType.ItemChanged) SyncRows();
-            else if (grid != null)
+            else
             {
                 grid.Grid.Invalidate();
                 grid.Footer.Invalidate();

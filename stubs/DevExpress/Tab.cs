@@ -1,15 +1,12 @@
 // Stand-in for DevExpress XtraTab, written on WinForms (TabControl).
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace DevExpress.XtraTab
 {
     public class XtraTabPage : TabPage { }
 
-    public class XtraTabPageCollection : IEnumerable<XtraTabPage>
+    public class XtraTabPageCollection
     {
         private readonly XtraTabControl owner;
 
@@ -18,51 +15,27 @@ namespace DevExpress.XtraTab
         public XtraTabPage this[int index] => (XtraTabPage)owner.Tabs.TabPages[index];
         public int Count => owner.Tabs.TabPages.Count;
 
-        public void Add(XtraTabPage page) => owner.AddPage(page);
-
         public void AddRange(XtraTabPage[] pages)
         {
             foreach (XtraTabPage page in pages) owner.AddPage(page);
         }
 
         public int IndexOf(XtraTabPage page) => owner.Tabs.TabPages.IndexOf(page);
-
-        public IEnumerator<XtraTabPage> GetEnumerator()
-        {
-            foreach (TabPage page in owner.Tabs.TabPages) yield return (XtraTabPage)page;
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public delegate void TabPageChangingEventHandler(object sender, TabPageChangingEventArgs e);
 
     public class TabPageChangingEventArgs : EventArgs
     {
-        public TabPageChangingEventArgs(XtraTabPage prevPage, XtraTabPage page)
-        {
-            PrevPage = prevPage;
-            Page = page;
-        }
+        public TabPageChangingEventArgs(XtraTabPage prevPage) { PrevPage = prevPage; }
 
         public XtraTabPage PrevPage { get; }
-        public XtraTabPage Page { get; }
         public bool Cancel { get; set; }
     }
 
     public delegate void TabPageChangedEventHandler(object sender, TabPageChangedEventArgs e);
 
-    public class TabPageChangedEventArgs : EventArgs
-    {
-        public TabPageChangedEventArgs(XtraTabPage prevPage, XtraTabPage page)
-        {
-            PrevPage = prevPage;
-            Page = page;
-        }
-
-        public XtraTabPage PrevPage { get; }
-        public XtraTabPage Page { get; }
-    }
+    public class TabPageChangedEventArgs : EventArgs { }
 
     /// <summary>分页控件：切换页先引发 SelectedPageChanging（可取消），再引发 SelectedPageChanged</summary>
     public class XtraTabControl : Control
@@ -77,17 +50,13 @@ namespace DevExpress.XtraTab
             Controls.Add(Tabs);
             Tabs.Selecting += (s, e) =>
             {
-                if (setting || !(e.TabPage is XtraTabPage page) || page == selected) return;
-                var args = new TabPageChangingEventArgs(selected, page);
-                SelectedPageChanging?.Invoke(this, args);
-                e.Cancel = args.Cancel;
+                if (!setting && e.TabPage is XtraTabPage page && page != selected) e.Cancel = Changing();
             };
             Tabs.Selected += (s, e) =>
             {
                 if (setting || !(e.TabPage is XtraTabPage page) || page == selected) return;
-                XtraTabPage prev = selected;
                 selected = page;
-                SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, page));
+                Changed();
             };
         }
 
@@ -98,16 +67,12 @@ namespace DevExpress.XtraTab
             get { return selected; }
             set
             {
-                if (value == selected) return;
-                var args = new TabPageChangingEventArgs(selected, value);
-                SelectedPageChanging?.Invoke(this, args);
-                if (args.Cancel) return;
-                XtraTabPage prev = selected;
+                if (value == selected || Changing()) return;
                 selected = value;
                 setting = true;
                 Tabs.SelectedTab = value;
                 setting = false;
-                SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, value));
+                Changed();
             }
         }
 
@@ -124,8 +89,6 @@ namespace DevExpress.XtraTab
         public event TabPageChangingEventHandler SelectedPageChanging;
         public event TabPageChangedEventHandler SelectedPageChanged;
 
-        protected override Size DefaultSize => new Size(300, 300);
-
         internal void AddPage(XtraTabPage page)
         {
             setting = true;
@@ -133,5 +96,15 @@ namespace DevExpress.XtraTab
             setting = false;
             if (selected == null) selected = page;
         }
+
+        /// <summary>引发 SelectedPageChanging，返回是否取消</summary>
+        private bool Changing()
+        {
+            var args = new TabPageChangingEventArgs(selected);
+            SelectedPageChanging?.Invoke(this, args);
+            return args.Cancel;
+        }
+
+        private void Changed() => SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs());
     }
 }

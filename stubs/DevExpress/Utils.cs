@@ -6,24 +6,24 @@ using System.Windows.Forms;
 namespace DevExpress.Data
 {
     /// <summary>合计类型</summary>
-    public enum SummaryItemType { None, Sum, Count, Min, Max, Average, Custom }
+    public enum SummaryItemType { None, Sum }
 }
 
 namespace DevExpress.Utils
 {
     /// <summary>显示格式类型</summary>
-    public enum FormatType { None, Numeric, DateTime, Custom }
+    public enum FormatType { None, Numeric }
 
     /// <summary>显示格式</summary>
     public class FormatInfo
     {
         public FormatType FormatType { get; set; }
-        public string FormatString { get; set; } = "";
+        public string FormatString { get; set; }
 
         internal string Format(object value)
         {
             if (value == null || value is DBNull) return "";
-            if (FormatType != FormatType.None && FormatString != "" && value is IFormattable f) return f.ToString(FormatString, null);
+            if (FormatType == FormatType.Numeric && value is IFormattable f) return f.ToString(FormatString, null);
             return value.ToString();
         }
     }
@@ -46,9 +46,7 @@ namespace DevExpress.Utils
             StartPosition = FormStartPosition.CenterScreen;
             ShowInTaskbar = false;
             ControlBox = false;
-            TopMost = true;
             ClientSize = new Size(260, 60);
-            Text = "";
             Controls.Add(label);
             Caption = "请稍候...";
             Show();
