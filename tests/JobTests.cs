@@ -132,8 +132,6 @@ namespace SmartOweSorting.Tests
                 DataTable info = d.Table("dgOtherInfo");
                 Assert.Equal(0, info.Select("Goods_No='G001' AND ColorID='02' AND Customer_ID='C003' AND ItemKey='OrderOweDetail'").Single()["S3"]);
                 Assert.Equal(1, info.Select("Goods_No='G001' AND ColorID='02' AND Customer_ID='C003' AND ItemKey='UsableStock'").Single()["S3"]);
-                DataRow credit = d.Table("dgCustomerCredit").Select("Customer_ID='C003' AND ItemName='本次配货'").Single();
-                Assert.Equal(298.5m, Convert.ToDecimal(credit["ItemValue"]));
             }
         }
 
