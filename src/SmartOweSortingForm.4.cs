@@ -181,13 +181,12 @@ namespace Torvoza.Eip
             int number = CacheManager.MaxSizeCount;
             foreach (DataRow row in dsCurrent.Tables[0].Rows)
             {
-                // This filter has no customer term. Every customer column in the row is compared
-                // against the same owe and stock figures.
+                // Each customer column is compared against the owe and stock figures of its own
+                // customer: the column's FieldName is the Customer_ID.
                 string filterStr = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND " +
                     "Long = '{2}' AND FieldName = '{3}' ", row["Goods_No"], row["ColorID"],
                     row["Long"], row["FieldName"]);
 
-                DataRow rowOweAndUsable = GenericCommon.GetDataRowByDataTableSelect(dsOweAndUsableStock.Tables[0], filterStr);
                 foreach (DevExpress.XtraGrid.Columns.GridColumn col in gvDetailHorz.Columns)
                 {
                     // Only customer columns hold allocations. The goods, colour, length and size
@@ -195,6 +194,7 @@ namespace Torvoza.Eip
                     if (!IsCustomerColumn(col)) continue;
 
                     string fieldName = col.FieldName;
+                    DataRow rowOweAndUsable = GenericCommon.GetDataRowByDataTableSelect(dsOweAndUsableStock.Tables[0], filterStr + "AND Customer_ID = '" + fieldName + "'");
                     bool diffFlag = true;
                     if (ConvertService.ConvertToInt(row[fieldName]) == 0)
                     {

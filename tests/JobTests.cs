@@ -61,6 +61,13 @@ namespace SmartOweSorting.Tests
                 Assert.Equal(new[] { 2, 4, 1, 0, 1 }, Enumerable.Range(1, 5).Select(i => Convert.ToInt32(usable["S" + i])));
                 Assert.Equal("XXL", d.View("gvDetail").Columns["S5"].Caption);
                 Assert.NotEmpty(info.Select("ItemKey='SalesData'"));
+                Assert.Equal(11 * 159.2m, owe["BalanceAmount"]);
+                var output = d.Get<Torvoza.Controls.ButtonEditOutputItemSelect>("buttonEditOutputItemSelect1");
+                d.OnDialog = f => Driver.CheckAndAccept(f, r => r["FieldName"].ToString() == "Brand");
+                output.PerformClick(output.Properties.Buttons[1]);
+                d.Click("btnSerchDetail");
+                Assert.Equal("拓沃", d.Table("dgDetail").Select("Goods_No='G001' AND Customer_ID='C001'").Single()["Brand"]);
+                Assert.NotEqual(0, d.View("gvOtherInfo").RowCount);
             }
         }
 

@@ -69,6 +69,32 @@ namespace SmartOweSorting.Tests
             }
         }
 
+        [Fact]
+        public void Save_PastOwe_ComparesEachChannelWithItsOwnFigures_BothViews()
+        {
+            foreach (bool horizontal in new[] { false, true })
+            {
+                using (var d = new Driver())
+                {
+                    d.Query("W01", horizontal, "C001", "C002");
+                    DataTable detail = horizontal ? d.Table("dgDetailHorz") : d.Table("dgDetail");
+                    int row = detail.Rows.IndexOf(detail.Select("Goods_No='G001' AND ColorID='01' AND " + (horizontal ? "FieldName='S2'" : "Customer_ID='C002'")).Single());
+                    Assert.True(horizontal ? d.Edit("gvDetailHorz", row, "C002", 3) : d.Edit("gvDetail", row, "S2", 3));
+                    DataTable excess = null;
+                    d.OnDialog = f =>
+                    {
+                        excess = ((GridViewerForm)f).DataTable;
+                        f.Close();
+                    };
+                    d.Answers.Enqueue(DialogResult.Yes);
+                    d.Click("btnSaveSorting");
+                    DataRow line = excess.Rows.Cast<DataRow>().Single();
+                    Assert.Equal(new object[] { "G001", "M", "3", "1", "4" }, new[] { line["Goods_No"], line["Size"], line["SortingQty"], line["OwnQty"], line["StockQty"] });
+                    Assert.Equal(3, Driver.Data.Tables["Sorting"].Rows.Count);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("U001", "0", DialogResult.No, false)]
         [InlineData("U001", "0", DialogResult.Yes, true)]
@@ -107,6 +133,7 @@ namespace SmartOweSorting.Tests
                 }
                 using (var d = new Driver(file: file))
                 {
+                    d.Query("W01", false, "C001", "C002");
                     var temp = d.Get<ButtonEdit>("bteTemp");
                     d.OnDialog = f => Driver.CheckAndAccept(f, r => r["SmartSortingID"].ToString() == "LS0001");
                     temp.PerformClick(temp.Properties.Buttons[0]);

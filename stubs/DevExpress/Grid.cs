@@ -444,7 +444,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             ColumnsChanged();
         }
 
-        /// <summary>列宽总是填满表格（ColumnAutoWidth），无需调整</summary>
+        /// <summary>各列宽度调整到容下所有单元格的内容</summary>
         public void BestFitColumns() => grid.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
 
         /// <summary>提交正在编辑的单元格</summary>
@@ -488,9 +488,10 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             if (data != null) data.ListChanged -= OnListChanged;
             data = table == null ? null : new DataView(table) { RowFilter = filter };
-            if (data == null) return;
-            data.ListChanged += OnListChanged;
-            if (Columns.Count == 0) PopulateColumns();
+            if (data != null) data.ListChanged += OnListChanged;
+            if (data != null && Columns.Count == 0) PopulateColumns();
+            // 表格行数随新数据：DataSourceChanged 时每个行句柄都有它的行
+            else SetGridRows();
         }
 
         internal void ColumnsChanged()

@@ -41,6 +41,7 @@ namespace Torvoza.Fgs.Agent
                     {
                         for (int i = 0; i < f.N; i++) ir["S" + (i + 1)] = q[i];
                         ir["Quantity"] = q.Sum();
+                        ir["BalanceAmount"] = q.Sum() * f.Price("BalancePrice", k);
                     }
                     else if (info.Columns.Contains(key))
                     {
