@@ -500,6 +500,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             grid.Grid.Columns.Clear();
             grid.Grid.Columns.AddRange(Columns.Select(c => c.Col).ToArray());
             SetGridRows();
+            ShowFocus();
             grid.UpdateFooter();
         }
 
@@ -510,6 +511,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             int n = RowCount;
             int handle = n == 0 ? GridControl.InvalidRowHandle : Math.Max(0, Math.Min(focusedRow, n - 1));
             if (handle != focusedRow || GetDataRow(handle) != focusedData) MoveRow(handle);
+            grid.Grid.Invalidate();
             grid.Footer.Invalidate();
         }
 
