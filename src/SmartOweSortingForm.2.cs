@@ -290,11 +290,11 @@ namespace Torvoza.Eip
                 drsUsableStock[i]["Quantity"] = quantity;
             }
             //计算客户欠数合计
+            // Without an owed row there is no owed total to update.
+            if (drOrderOweDetail == null) return;
             var sumOrderOwe = 0;
             for (var i = 1; i <= CacheManager.MaxSizeCount; i++)
             {
-                // drOrderOweDetail is dereferenced here without a null check, so a matching
-                // OrderOweDetail row is required at this point.
                 sumOrderOwe += ConvertService.ConvertToInt(drOrderOweDetail["S" + i.ToString()]);
             }
             drOrderOweDetail["Quantity"] = sumOrderOwe;
@@ -328,11 +328,13 @@ namespace Torvoza.Eip
                 // Same rule as the per-customer view: the lesser of owed and remaining, e.g.
                 // remaining 3, owed 5 → 3.
                 var assign = usableStockQuantity - orderOwe >= 0 ? orderOwe : usableStockQuantity;
-                // The cell is written only for a positive assign, scaled by seRate and rounded up.
+                // The cell is written only for a positive assign, scaled by seRate and rounded up,
+                // and the owed figure is reduced by the unscaled assign.
                 if (assign > 0)
+                {
                     drDetail[customerID] = Math.Ceiling(assign * seRate.Value);
-                // The owed figure is reduced by assign whatever its sign.
-                drOrderOweDetail[customerID] = ConvertService.ConvertToInt(drOrderOweDetail[customerID]) - assign;
+                    drOrderOweDetail[customerID] = ConvertService.ConvertToInt(drOrderOweDetail[customerID]) - assign;
+                }
             }
             else
                 drDetail[customerID] = 0;

@@ -253,7 +253,7 @@ namespace Torvoza.Eip
                     System.Data.DataTable dt = (System.Data.DataTable)dgDetail.DataSource;
                     System.Data.DataSet saveData = GetSaveData(dt);
                     // Returning inside try still runs finally, so the wait dialog is closed.
-                    if (!Common.GenericCommon.IsHasRow(saveData.Tables[0]))
+                    if (saveData == null || !Common.GenericCommon.IsHasRow(saveData.Tables[0]))
                     {
                         BusinessCommon.ShowMessage(LanguageManager.GetLanguage("", "", "请输入配货数量"), "");
                         return;
@@ -284,7 +284,7 @@ namespace Torvoza.Eip
 
                     System.Data.DataTable dt = (System.Data.DataTable)dgDetailHorz.DataSource;
                     System.Data.DataSet saveData = GetSaveDataHorz(dt);
-                    if (!Common.GenericCommon.IsHasRow(saveData.Tables[0]))
+                    if (saveData == null || !Common.GenericCommon.IsHasRow(saveData.Tables[0]))
                     {
                         BusinessCommon.ShowMessage(LanguageManager.GetLanguage("", "", "请输入配货数量"), "");
                         return;
@@ -363,8 +363,7 @@ namespace Torvoza.Eip
         /// <returns></returns>
         private System.Data.DataSet GetSaveData(System.Data.DataTable dt)
         {
-            // Returns null for a null table; callers read Tables[0] from the result without
-            // checking.
+            // Returns null for a null table (nothing queried yet); callers then have nothing to save.
             if (dt == null) return null;
             System.Data.DataView view = new System.Data.DataView(dt);
             view.RowFilter = "Quantity <> 0";

@@ -268,9 +268,9 @@ namespace Torvoza.Eip
             dt.Columns.Add("SortingQty", typeof(string));
             dt.Columns.Add("OwnQty", typeof(string));
             dt.Columns.Add("StockQty", typeof(string));
-            // CanSortingQty is an expression column holding the smaller of owed and stock. In the
-            // comparison a null counts as 0. Example: owed 5, stock 3 gives 3.
-            dt.Columns.Add("CanSortingQty", typeof(string), "iif(IsNull(OwnQty,0) <= IsNull(StockQty,0), OwnQty, StockQty)");
+            // CanSortingQty is an expression column holding the smaller of owed and stock. The
+            // comparison is by number, with a null counted as 0. Example: owed 5, stock 10 gives 5.
+            dt.Columns.Add("CanSortingQty", typeof(string), "iif(Convert(IsNull(OwnQty,0), 'System.Int32') <= Convert(IsNull(StockQty,0), 'System.Int32'), OwnQty, StockQty)");
             return dt;
         }
 
@@ -365,7 +365,7 @@ namespace Torvoza.Eip
                 dt.Columns.Add("ConditionType");
                 dt.Columns.Add("Caption");
                 dt.Rows.Add("userno", GlobalObject.UserID, 0, "");
-                dt.Rows.Add("goods_no", "", 4, "渠道编号");
+                dt.Rows.Add("goods_no", "", 4, "货号");
                 dsGoodsCondition.Tables.Add(dt);
 
                 dtFilterGoods.Columns["Data"].ColumnName = "Goods_No";
@@ -485,6 +485,8 @@ namespace Torvoza.Eip
             // which is then filled from the screen.
             DataSet dsTemp = SmartOweSorting.SelectSmartSortingByID("");
             if (dsTemp == null) return;
+            // Before a query the grid of the chosen view has no detail to save.
+            if ((chkCustomerHorz.Checked ? dgDetailHorz.DataSource : dgDetail.DataSource) == null) return;
 
             DataRow row = dsTemp.Tables["SmartSorting"].NewRow();
             dsTemp.Tables["SmartSorting"].Rows.Add(row);
@@ -556,7 +558,7 @@ namespace Torvoza.Eip
 
             // The returned temporary number is shown so the user can reload it later from the
             // temporary-number picker.
-            BusinessCommon.ShowMessage(LanguageManager.GetLanguage(ModuleName, Name, string.Format("临时保存成功，临时单号为：{0}", tempID)), "");
+            BusinessCommon.ShowMessage(string.Format(LanguageManager.GetLanguage(ModuleName, Name, "临时保存成功，临时单号为：{0}"), tempID), "");
         }
 
         /// <summary>

@@ -300,6 +300,7 @@ namespace Torvoza.Eip
             // every row is allocated into every channel column.
             if (!chkCustomerHorz.Checked)
             {
+                if (gvDetail.RowCount == 0) return;
                 DataTable dt = (DataTable)this.dgDetail.DataSource;
                 foreach (DataRow row in dt.Rows)
                 {
@@ -309,6 +310,7 @@ namespace Torvoza.Eip
             }
             else
             {
+                if (gvDetailHorz.RowCount == 0) return;
                 DataTable dt = (DataTable)this.dgDetailHorz.DataSource;
                 foreach (DataRow row in dt.Rows)
                 {
@@ -330,9 +332,12 @@ namespace Torvoza.Eip
                 // Returns early when the row view has no rows.
                 if (gvDetail.RowCount == 0) return;
 
+                // Only the rows of the focused row's channel are allocated.
+                string customerID = ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Customer_ID"));
                 DataTable dt = (DataTable)this.dgDetail.DataSource;
                 foreach (DataRow row in dt.Rows)
                 {
+                    if (ConvertService.ConvertToString(row["Customer_ID"]) != customerID) continue;
                     Sorting(row);
                 }
                 UpdateCrecitSortingData();
@@ -557,7 +562,8 @@ namespace Torvoza.Eip
         void backWorkShopPicture_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // RunWorkerCompleted is raised on the UI thread, so the control can be updated here.
-            this.pictureEdit1.Image = (Image)e.Result;
+            // A failed lookup shows no picture.
+            this.pictureEdit1.Image = e.Error == null ? (Image)e.Result : null;
         }
 
         void backWorkShopPicture_DoWork(object sender, DoWorkEventArgs e)

@@ -106,6 +106,19 @@ namespace SmartOweSorting.Tests
             Get<DevExpress.XtraBars.PopupMenu>("popupMenu1").Items[item].PerformClick();
         }
 
+        /// <summary>Presses 保存配货 and returns the rows of the 超出可配数明细 list it shows.</summary>
+        public DataTable SaveShowingExcess()
+        {
+            DataTable excess = null;
+            OnDialog = f =>
+            {
+                excess = ((Torvoza.Controls.GridViewerForm)f).DataTable;
+                f.Close();
+            };
+            Click("btnSaveSorting");
+            return excess;
+        }
+
         /// <summary>Moves the focus to a cell and types a value into it.</summary>
         public bool Edit(string view, int row, string field, object value)
         {

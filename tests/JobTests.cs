@@ -95,6 +95,8 @@ namespace SmartOweSorting.Tests
             {
                 using (var d = new Driver())
                 {
+                    d.Get<CheckEdit>("chkCustomerHorz").Checked = horizontal;
+                    d.Allocate(0);
                     d.Query("W01", horizontal, "C001", "C002");
                     d.Allocate(0);
                     DataTable detail = horizontal ? d.Table("dgDetailHorz") : d.Table("dgDetail");
@@ -107,8 +109,17 @@ namespace SmartOweSorting.Tests
         }
 
         [Fact]
-        public void AllocateByChannel_ColumnView_FillsOnlyTheFocusedChannel()
+        public void AllocateByChannel_BothViews_FillsOnlyTheFocusedChannel()
         {
+            using (var d = new Driver())
+            {
+                d.Query("W01", false, "C001", "C002");
+                DataTable rows = d.Table("dgDetail");
+                d.View("gvDetail").FocusedRowHandle = rows.Rows.IndexOf(rows.Select("Goods_No='G001' AND Customer_ID='C002'").Single());
+                d.Allocate(1);
+                Assert.Equal(0, Convert.ToInt32(rows.Compute("SUM(Quantity)", "Customer_ID='C001'")));
+                Assert.Equal(3, Convert.ToInt32(rows.Compute("SUM(Quantity)", "Customer_ID='C002' AND Goods_No='G001'")));
+            }
             using (var d = new Driver())
             {
                 d.Query("W01", true, "C001", "C002");
@@ -170,6 +181,9 @@ namespace SmartOweSorting.Tests
                 using (var d = new Driver())
                 {
                     file = d.File;
+                    d.Get<CheckEdit>("chkCustomerHorz").Checked = horizontal;
+                    d.Click("btnSaveSorting");
+                    Assert.Equal("请输入配货数量", d.Messages.Single());
                     d.Query("W01", horizontal, "C002");
                     d.Click("btnSaveSorting");
                     Assert.Equal("请输入配货数量", d.Messages.Last());
@@ -194,6 +208,7 @@ namespace SmartOweSorting.Tests
         {
             using (var d = new Driver())
             {
+                d.Click("btnTempSave");
                 d.Query("W01", false, "C001");
                 d.Allocate(0);
                 d.Click("btnTempSave");

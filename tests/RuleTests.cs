@@ -26,6 +26,15 @@ namespace SmartOweSorting.Tests
                 DataRow owe = d.Table("dgOtherInfo").Select("Goods_No='G001' AND ItemKey='OrderOweDetail'").Single();
                 Assert.Equal(new[] { 0, 0, 2, 3, 0 }, Enumerable.Range(1, 5).Select(i => Convert.ToInt32(owe["S" + i])));
             }
+            using (var d = new Driver())
+            {
+                d.Query("W01", true, "C001", "C002");
+                d.Get<SpinEdit>("seRate").Value = 2;
+                d.Allocate(0);
+                Assert.Equal(2, d.Table("dgDetailHorz").Select("Goods_No='G001' AND ColorID='01' AND FieldName='S5'").Single()["C001"]);
+                DataRow owe = d.Table("dgOtherInfoHorz").Select("Goods_No='G001' AND ColorID='01' AND Size='XXL' AND ItemKey='OrderOweDetail'").Single();
+                Assert.Equal(new[] { 0, 0 }, new[] { Convert.ToInt32(owe["C001"]), Convert.ToInt32(owe["C002"]) });
+            }
         }
 
         [Fact]
@@ -56,13 +65,7 @@ namespace SmartOweSorting.Tests
                 d.Allocate(0);
                 DataRow stock = Driver.Data.Tables["Stock"].Select("Warehouse_No='W01' AND Goods_No='G001' AND ColorID='01'").Single();
                 stock["S1"] = 1;
-                DataTable excess = null;
-                d.OnDialog = f =>
-                {
-                    excess = ((GridViewerForm)f).DataTable;
-                    f.Close();
-                };
-                d.Click("btnSaveSorting");
+                DataTable excess = d.SaveShowingExcess();
                 DataRow line = excess.Rows.Cast<DataRow>().Single();
                 Assert.Equal(new object[] { "G001", "S", "1", "1", "0", "0" }, new[] { line["Goods_No"], line["Size"], line["SortingQty"], line["OwnQty"], line["StockQty"], line["CanSortingQty"] });
                 Assert.Equal(3, Driver.Data.Tables["Sorting"].Rows.Count);
@@ -80,18 +83,21 @@ namespace SmartOweSorting.Tests
                     DataTable detail = horizontal ? d.Table("dgDetailHorz") : d.Table("dgDetail");
                     int row = detail.Rows.IndexOf(detail.Select("Goods_No='G001' AND ColorID='01' AND " + (horizontal ? "FieldName='S2'" : "Customer_ID='C002'")).Single());
                     Assert.True(horizontal ? d.Edit("gvDetailHorz", row, "C002", 3) : d.Edit("gvDetail", row, "S2", 3));
-                    DataTable excess = null;
-                    d.OnDialog = f =>
-                    {
-                        excess = ((GridViewerForm)f).DataTable;
-                        f.Close();
-                    };
                     d.Answers.Enqueue(DialogResult.Yes);
-                    d.Click("btnSaveSorting");
+                    DataTable excess = d.SaveShowingExcess();
                     DataRow line = excess.Rows.Cast<DataRow>().Single();
                     Assert.Equal(new object[] { "G001", "M", "3", "1", "4" }, new[] { line["Goods_No"], line["Size"], line["SortingQty"], line["OwnQty"], line["StockQty"] });
                     Assert.Equal(3, Driver.Data.Tables["Sorting"].Rows.Count);
                 }
+            }
+            using (var d = new Driver())
+            {
+                d.Query("W02", false, "C001");
+                Assert.True(d.Edit("gvDetail", 0, "S1", 6));
+                d.Answers.Enqueue(DialogResult.Yes);
+                DataTable excess = d.SaveShowingExcess();
+                DataRow line = excess.Rows.Cast<DataRow>().Single();
+                Assert.Equal(new object[] { "6", "5", "10", "5" }, new[] { line["SortingQty"], line["OwnQty"], line["StockQty"], line["CanSortingQty"] });
             }
         }
 
