@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
-using Newtonsoft.Json;
 
 namespace Torvoza.Core
 {
@@ -71,26 +70,6 @@ namespace Torvoza.Core
             using (StreamReader reader = new StreamReader(zip, Encoding.UTF8))
             {
                 return reader.ReadToEnd();
-            }
-        }
-    }
-
-    /// <summary>
-    /// JSON 序列化
-    /// </summary>
-    public static class Json
-    {
-        /// <summary>
-        /// JSON 转换器
-        /// </summary>
-        public static class Converter
-        {
-            /// <summary>
-            /// 反序列化 JSON 文本
-            /// </summary>
-            public static T DeserializeObject<T>(string value)
-            {
-                return JsonConvert.DeserializeObject<T>(value);
             }
         }
     }

@@ -16,6 +16,8 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 
+using Newtonsoft.Json;
+
 using Torvoza.Common;
 using Torvoza.Controls;
 using Torvoza.Core;
@@ -227,7 +229,7 @@ namespace Torvoza.Eip
             // The service returns compressed bytes, which are unpacked to a JSON string and then
             // deserialized. Only the first table of the result is used.
             string val2 = ZipService.Decompress2String(data);
-            ResultDataSet resultDataSet = Json.Converter.DeserializeObject<ResultDataSet>(val2);
+            ResultDataSet resultDataSet = JsonConvert.DeserializeObject<ResultDataSet>(val2);
 
             // 初始化输出明细项目
             this.buttonEditOutputItemSelect1.OutputItemData = resultDataSet.Result.Tables[0];
