@@ -50,7 +50,7 @@ namespace Torvoza.Eip
             this.bcsOtherInfoItem = new Torvoza.Controls.ButtonEditCheckedMultiSelect();
             this.buttonEditOutputItemSelect1 = new Torvoza.Controls.ButtonEditOutputItemSelect();
             this.panelControl2 = new DevExpress.XtraEditors.PanelControl();
-            this.btnSerchDetail = new DevExpress.XtraEditors.SimpleButton();
+            this.btnSearchDetail = new DevExpress.XtraEditors.SimpleButton();
             this.splitContainerControl1 = new DevExpress.XtraEditors.SplitContainerControl();
             this.splitContainerControl2 = new DevExpress.XtraEditors.SplitContainerControl();
             this.splitContainerControl3 = new DevExpress.XtraEditors.SplitContainerControl();
@@ -307,12 +307,12 @@ namespace Torvoza.Eip
             this.panelControl2.Dock = System.Windows.Forms.DockStyle.Top;
             this.panelControl2.Height = 34;
             this.panelControl2.Name = "panelControl2";
-            this.panelControl2.Controls.Add(this.btnSerchDetail);
-            this.btnSerchDetail.Location = new System.Drawing.Point(6, 5);
-            this.btnSerchDetail.Name = "btnSerchDetail";
-            this.btnSerchDetail.Size = new System.Drawing.Size(90, 24);
-            this.btnSerchDetail.Text = "配货查询";
-            this.btnSerchDetail.Click += this.btnSerchDetail_Click;
+            this.panelControl2.Controls.Add(this.btnSearchDetail);
+            this.btnSearchDetail.Location = new System.Drawing.Point(6, 5);
+            this.btnSearchDetail.Name = "btnSearchDetail";
+            this.btnSearchDetail.Size = new System.Drawing.Size(90, 24);
+            this.btnSearchDetail.Text = "配货查询";
+            this.btnSearchDetail.Click += this.btnSearchDetail_Click;
             // 
             // splitContainerControl1
             // 
@@ -546,8 +546,8 @@ namespace Torvoza.Eip
             this.KeyPreview = true;
             this.Name = "SmartOweSortingForm";
             this.Text = "智能欠数配货";
-            this.Load += this.SmartSortingForm_Load;
-            this.FormClosing += this.SmartSortingForm_FormClosing;
+            this.Load += this.SmartOweSortingForm_Load;
+            this.FormClosing += this.SmartOweSortingForm_FormClosing;
             this.xtraTabControl1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

@@ -56,20 +56,20 @@ namespace Torvoza.Eip
 
                     System.Data.DataTable dt = (System.Data.DataTable)dgDetailHorz.DataSource;
                     // In the horizontal layout the column field name is a Customer_ID. The customer
-                    // is resolved through the Customer table. If no row matches, CustomerID
+                    // is resolved through the Customer table. If no row matches, customerID
                     // stays empty and the option lookup below finds nothing.
-                    System.Data.DataRow row1 = Common.GenericCommon.GetDataRowByDataTableSelect(dt.DataSet.Tables["Customer"], "Customer_ID = '" + gvDetailHorz.FocusedColumn.FieldName.Trim() + "'");
-                    string CustomerID = "";
-                    if (row1 != null)
+                    System.Data.DataRow customerRow = Common.GenericCommon.GetDataRowByDataTableSelect(dt.DataSet.Tables["Customer"], "Customer_ID = '" + gvDetailHorz.FocusedColumn.FieldName.Trim() + "'");
+                    string customerID = "";
+                    if (customerRow != null)
                     {
-                        CustomerID = Core.ConvertService.ConvertToString(row1["Customer_ID"]);
+                        customerID = Core.ConvertService.ConvertToString(customerRow["Customer_ID"]);
                     }
                     // The per-customer option is off unless a ChannelOptions row says otherwise.
                     // Only when it is on may the allocated amount not exceed the owed amount.
                     bool Cust_SortingQtNotOverOrderQt = false;
                     System.Data.DataTable table = Fgs.Agent.Generic.GetTableData("ChannelOptions", "Data", " And Name='Cust_SortingQtNotOverOrderQt' " +
                                                                                   "ANd OptionType='" + "Customer" + "' " +
-                                                                                      "and ChannelID='" + CustomerID.Replace("'", "''") + "'").Tables[0];
+                                                                                      "and ChannelID='" + customerID.Replace("'", "''") + "'").Tables[0];
                     if (table != null && table.Rows.Count > 0)
                     {
                         Cust_SortingQtNotOverOrderQt = Core.ConvertService.ConvertToBool(table.Rows[0]["Data"]);
@@ -90,9 +90,9 @@ namespace Torvoza.Eip
       
 
                     //计算可用库存
-                    int haveCountStock = Core.ConvertService.ConvertToInt(gvDetailHorz.GetFocusedRowCellValue("SumAssignQuantity"))
+                    int sumAssignQuantity = Core.ConvertService.ConvertToInt(gvDetailHorz.GetFocusedRowCellValue("SumAssignQuantity"))
                        - Core.ConvertService.ConvertToInt(gvDetailHorz.FocusedValue) + Core.ConvertService.ConvertToInt(e.Value);
-                    if (haveCountStock > Core.ConvertService.ConvertToInt(gvDetailHorz.GetFocusedRowCellValue("UsableStockQuantity")))
+                    if (sumAssignQuantity > Core.ConvertService.ConvertToInt(gvDetailHorz.GetFocusedRowCellValue("UsableStockQuantity")))
                     {
                         e.ErrorText = LanguageManager.GetLanguage("", "", "配货数不能大于可用库存");
                         e.Valid = false;
@@ -164,11 +164,11 @@ namespace Torvoza.Eip
 
                     // This indexes dtCopyRow[0] directly, so a missing UsableStock row in the copy
                     // throws here rather than failing validation.
-                    int useableStock = Core.ConvertService.ConvertToInt(dtCopyRow[0][gvDetail.FocusedColumn.FieldName]);
+                    int usableStock = Core.ConvertService.ConvertToInt(dtCopyRow[0][gvDetail.FocusedColumn.FieldName]);
                     // The usable stock is the copied stock minus what other customers are given.
                     // The second test also rejects the edit when other customers have already used
                     // more than the stock, even if the new value is zero.
-                    if (Core.ConvertService.ConvertToInt(e.Value) > (useableStock - originalQuantity) || Core.ConvertService.ConvertToInt((useableStock - originalQuantity)) < 0)
+                    if (Core.ConvertService.ConvertToInt(e.Value) > (usableStock - originalQuantity) || Core.ConvertService.ConvertToInt((usableStock - originalQuantity)) < 0)
                     {
                         e.ErrorText = LanguageManager.GetLanguage("", "", "配货数不能大于可用库存");
                         e.Valid = false;
@@ -262,7 +262,7 @@ namespace Torvoza.Eip
                     wdf.Caption = LanguageManager.GetLanguage("", "", "正在欠数和库存......");
                     // Checks stop the save at the first failure; credit is only checked after
                     // quantities pass.
-                    if (!CheckQantity()) return;
+                    if (!CheckQuantity()) return;
 
                     wdf.Caption = LanguageManager.GetLanguage("", "", "正在判断信用额度......");
                     if (!CheckCreditAllCustomer(saveData.Tables[0])) return;
@@ -291,7 +291,7 @@ namespace Torvoza.Eip
                     }
 
                     wdf.Caption = LanguageManager.GetLanguage("", "", "正在欠数和库存......");
-                    if (!CheckQantityHorz()) return;
+                    if (!CheckQuantityHorz()) return;
 
                     wdf.Caption = LanguageManager.GetLanguage("", "", "正在判断信用额度......");
                     if (!CheckCreditAllCustomerHorz()) return;
@@ -424,8 +424,8 @@ namespace Torvoza.Eip
 
                 // Customer columns whose allocations total zero are skipped, so only customers
                 // actually receiving goods are checked for credit.
-                int CustomerTotalSortingAmount = Core.ConvertService.ConvertToInt(dt.Compute(String.Format("Sum([{0}])", customerId), ""));
-                if (CustomerTotalSortingAmount == 0)
+                int customerSortingQuantity = Core.ConvertService.ConvertToInt(dt.Compute(String.Format("Sum([{0}])", customerId), ""));
+                if (customerSortingQuantity == 0)
                 {
                     continue;
                 }
@@ -567,10 +567,10 @@ namespace Torvoza.Eip
                     // Assumes the column Name has a three-character prefix before the size field
                     // name.
                     string size = gvDetail.FocusedColumn.Name.Substring(3);
-                    string clongl = Core.ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Long"));
+                    string longValue = Core.ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Long"));
                     string goodsNo = Core.ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Goods_No"));
                     string customerID = Core.ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Customer_ID"));
-                    string filter = string.Format("Goods_No='{0}' And ColorID='{1}' And Long='{2}' And Customer_ID='{3}' And ItemKey='UsableStock' ", goodsNo, colorID, clongl, customerID);
+                    string filter = string.Format("Goods_No='{0}' And ColorID='{1}' And Long='{2}' And Customer_ID='{3}' And ItemKey='UsableStock' ", goodsNo, colorID, longValue, customerID);
 
                     System.Data.DataRow[] rows = ((System.Data.DataTable)dgOtherInfo.DataSource).Select(filter);
                     if (rows.Length != 0)

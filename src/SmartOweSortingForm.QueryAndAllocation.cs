@@ -223,23 +223,23 @@ namespace Torvoza.Eip
             var goodsNo = ConvertService.ConvertToString(drDetail["Goods_No"]);
             var customerID = ConvertService.ConvertToString(drDetail["Customer_ID"]);
             var colorID = ConvertService.ConvertToString(drDetail["ColorID"]);
-            var color = ConvertService.ConvertToString(drDetail["Long"]);
+            var longValue = ConvertService.ConvertToString(drDetail["Long"]);
             var table = (DataTable)dgOtherInfo.DataSource;
             //客户欠数
-            var filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Customer_ID = '{3}' AND ItemKey = 'OrderOweDetail'", goodsNo, colorID, color, customerID);
+            var filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Customer_ID = '{3}' AND ItemKey = 'OrderOweDetail'", goodsNo, colorID, longValue, customerID);
             var drOrderOweDetail = GenericCommon.GetDataRowByDataTableSelect(table, filter);
             //可用
-            filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Customer_ID = '{3}' AND ItemKey = 'UsableStock'", goodsNo, colorID, color, customerID);
+            filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Customer_ID = '{3}' AND ItemKey = 'UsableStock'", goodsNo, colorID, longValue, customerID);
             // Usable stock is read from dtDetailCopy, the snapshot taken when data was loaded, so
             // the starting figure is not reduced by earlier allocations; those are subtracted
             // below through the grid total.
             var drUsableStock = GenericCommon.GetDataRowByDataTableSelect(dtDetailCopy, filter);
-            filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}'  AND ItemKey = 'UsableStock'", goodsNo, colorID, color);
+            filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}'  AND ItemKey = 'UsableStock'", goodsNo, colorID, longValue);
             // Every customer's UsableStock row for this goods/color/length, so that shared stock
             // can be reduced on all of them together.
             var drsUsableStock = table.Select(filter);
             //款
-            filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}'", goodsNo, colorID, color);
+            filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}'", goodsNo, colorID, longValue);
             var tbDetail = (DataTable)dgDetail.DataSource;
             var maxSizeCount = CacheManager.MaxSizeCount;
             for (var i = 1; i <= maxSizeCount; i++)
@@ -311,13 +311,13 @@ namespace Torvoza.Eip
             // column; fills one customer's cell.
             var goodsNo = ConvertService.ConvertToString(drDetail["Goods_No"]);
             var colorID = ConvertService.ConvertToString(drDetail["ColorID"]);
-            var color = ConvertService.ConvertToString(drDetail["Long"]);
-            var Size = ConvertService.ConvertToString(drDetail["Size"]);
+            var longValue = ConvertService.ConvertToString(drDetail["Long"]);
+            var size = ConvertService.ConvertToString(drDetail["Size"]);
             var usableStockQuantity = ConvertService.ConvertToInt(drDetail["UsableStockQuantity"]);
             var sumAssignQuantity = ConvertService.ConvertToInt(drDetail["SumAssignQuantity"]);
             var table = (DataTable)dgOtherInfoHorz.DataSource;
             //客户欠数
-            var filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Size = '{3}' AND ItemKey = 'OrderOweDetail'", goodsNo, colorID, color, Size);
+            var filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Size = '{3}' AND ItemKey = 'OrderOweDetail'", goodsNo, colorID, longValue, size);
             var drOrderOweDetail = GenericCommon.GetDataRowByDataTableSelect(table, filter);
             // Stock left for this customer = usable quantity on the row minus what the row already
             // shows as allocated across customers.
@@ -350,7 +350,7 @@ namespace Torvoza.Eip
             // The row edit is committed first, so the Amount total computed in the credit update
             // includes the new value.
             gvDetail.UpdateCurrentRow();
-            UpdateCrecitSortingData();
+            UpdateCreditSortingData();
         }
 
         /// <summary>
@@ -384,9 +384,9 @@ namespace Torvoza.Eip
             {
                 var filter = string.Format("Goods_No = '{0}' AND ColorID = '{1}' AND Long = '{2}' AND Size = '{3}' AND ItemKey = 'BalancePrice'", drDetail["Goods_No"], drDetail["ColorID"], drDetail["Long"], drDetail["Size"]);
                 decimal balancePrice = 0;
-                var drBalancePrace = GenericCommon.GetDataRowByDataTableSelect((DataTable)dgOtherInfoHorz.DataSource, filter);
+                var drBalancePrice = GenericCommon.GetDataRowByDataTableSelect((DataTable)dgOtherInfoHorz.DataSource, filter);
                 // A missing price row counts as price 0, so that row adds nothing to the amount.
-                if (drBalancePrace != null) balancePrice = ConvertService.ConvertToDecimal(drBalancePrace[customerID]); var sortingQuantity = ConvertService.ConvertToInt(drDetail[customerID]);
+                if (drBalancePrice != null) balancePrice = ConvertService.ConvertToDecimal(drBalancePrice[customerID]); var sortingQuantity = ConvertService.ConvertToInt(drDetail[customerID]);
                 amount += balancePrice * sortingQuantity;
             }
             var drCredit = GenericCommon.GetDataRowByDataTableSelect((DataTable)dgCustomerCredit.DataSource, string.Format("ItemName = '本次配货' AND Customer_ID = '{0}'", customerID));
@@ -426,7 +426,7 @@ namespace Torvoza.Eip
         /// <summary>
         /// 更新客户信用配货额
         /// </summary>
-        private void UpdateCrecitSortingData()
+        private void UpdateCreditSortingData()
         {
             // Same credit update for the per-customer view, using the summed Amount column of the
             // focused row's customer.
@@ -480,7 +480,7 @@ namespace Torvoza.Eip
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SmartSortingForm_FormClosing(object sender, FormClosingEventArgs e)
+        private void SmartOweSortingForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Only the grid of the active mode is checked; rows in the hidden grid do not trigger
             // the prompt.
@@ -535,7 +535,7 @@ namespace Torvoza.Eip
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void btnSerchDetail_Click(object sender, EventArgs e)
+        private void btnSearchDetail_Click(object sender, EventArgs e)
         {
             WaitDialogForm waitForm = null;
             try

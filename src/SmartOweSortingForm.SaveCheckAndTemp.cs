@@ -44,17 +44,17 @@ namespace Torvoza.Eip
             }
 
             string goodsNo = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle1, "Goods_No"));
-            string notherGoodsNo = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle2, "Goods_No"));
+            string otherGoodsNo = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle2, "Goods_No"));
             string colorID = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle1, "ColorID"));
-            string notherColorID = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle2, "ColorID"));
+            string otherColorID = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle2, "ColorID"));
             string lengthValue = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle1, "Long"));
-            string notherLengthValue = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle2, "Long"));
+            string otherLengthValue = ConvertService.ConvertToString(gvDetailHorz.GetRowCellValue(e.RowHandle2, "Long"));
 
             // A colour cell merges only with a neighbour of the same goods number, even when the
             // colour text matches. This keeps equal colours of different goods apart.
             if (fieldName == "ColorID" || fieldName == "Color")
             {
-                if (!goodsNo.Equals(notherGoodsNo, StringComparison.OrdinalIgnoreCase))
+                if (!goodsNo.Equals(otherGoodsNo, StringComparison.OrdinalIgnoreCase))
                 {
                     e.Handled = true;
                 }
@@ -64,8 +64,8 @@ namespace Torvoza.Eip
             // fall through to the grid's default equal-value merge.
             if (fieldName == "Long")
             {
-                if (!goodsNo.Equals(notherGoodsNo, StringComparison.OrdinalIgnoreCase) ||
-                    !colorID.Equals(notherColorID, StringComparison.OrdinalIgnoreCase))
+                if (!goodsNo.Equals(otherGoodsNo, StringComparison.OrdinalIgnoreCase) ||
+                    !colorID.Equals(otherColorID, StringComparison.OrdinalIgnoreCase))
                 {
                     e.Handled = true;
                 }
@@ -92,7 +92,7 @@ namespace Torvoza.Eip
         /// 检查数量
         /// </summary>
         /// <returns></returns>
-        private bool CheckQantity()
+        private bool CheckQuantity()
         {
             // Vertical layout: one row per goods, colour, length and customer, with one quantity
             // column per size (S1..Sn).
@@ -112,13 +112,13 @@ namespace Torvoza.Eip
             DataTable difDetail = this.CreateDiffTable();
             // Size columns run from S1 to S{MaxSizeCount}. Each row checks every size position up
             // to that count.
-            int number = CacheManager.MaxSizeCount;
+            int maxSizeCount = CacheManager.MaxSizeCount;
             foreach (DataRow row in dsCurrent.Tables[0].Rows)
             {
                 // goodsSizeList is zero-based while the columns start at S1, so column S3 takes
                 // its size name from goodsSizeList[2].
                 string[] goodsSizeList = Fgs.Agent.Goods.GetGoodsSizeList(ConvertService.ConvertToString(row["Goods_No"]));
-                for (int i = 1; i <= number; i++)
+                for (int i = 1; i <= maxSizeCount; i++)
                 {
                     string sizeParam = "S" + i.ToString();
                     bool diffFlag = true;
@@ -161,7 +161,7 @@ namespace Torvoza.Eip
         /// 检查数量 横向
         /// </summary>
         /// <returns></returns>
-        private bool CheckQantityHorz()
+        private bool CheckQuantityHorz()
         {
             // Horizontal layout: one row per goods, colour, length and size (FieldName), with one
             // quantity column per customer.
@@ -392,8 +392,8 @@ namespace Torvoza.Eip
             }
 
             // 明细数据
-            btnSerchDetail_Click(null, null);
-            int number = CacheManager.MaxSizeCount;
+            btnSearchDetail_Click(null, null);
+            int maxSizeCount = CacheManager.MaxSizeCount;
             // The layout comes from the reloaded IsHorizontal option, so the saved detail is read
             // in the same shape it was saved in.
             if (!chkCustomerHorz.Checked)
@@ -406,7 +406,7 @@ namespace Torvoza.Eip
                     DataRow rowDetail = GenericCommon.GetDataRowByDataTableSelect(dtGridSource, filterStr);
                     if (rowDetail != null)
                     {
-                        for (int i = 1; i <= number; i++)
+                        for (int i = 1; i <= maxSizeCount; i++)
                         {
                             string sizeParam = "S" + i.ToString();
                             rowDetail[sizeParam] = row[sizeParam];
@@ -419,7 +419,7 @@ namespace Torvoza.Eip
                 DataTable dtGridSource = (DataTable)dgDetailHorz.DataSource;
                 foreach (DataRow row in dsTemp.Tables["SmartSortingDetail"].Rows)
                 {
-                    for (int i = 1; i <= number; i++)
+                    for (int i = 1; i <= maxSizeCount; i++)
                     {
                         string sizeParam = "S" + i.ToString();
 
@@ -463,7 +463,7 @@ namespace Torvoza.Eip
         /// <param name="dtFrom"></param>
         /// <param name="dtTo"></param>
         /// <param name="name"></param>
-        private void AddMutiFilter(DataTable dtFrom, DataTable dtTo, string name)
+        private void AddMultiFilter(DataTable dtFrom, DataTable dtTo, string name)
         {
             foreach (DataRow row in dtFrom.Rows)
             {
@@ -568,16 +568,16 @@ namespace Torvoza.Eip
         /// <param name="e"></param>
         private void bteTemp_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
         {
-            DataSet filter = SmartOweSorting.SelectSmartSortingList(GlobalObject.UserID);
+            DataSet tempList = SmartOweSorting.SelectSmartSortingList(GlobalObject.UserID);
             // BillType is dropped so the picker shows only the listed fields.
-            if (filter.Tables[0].Columns.Contains("BillType")) filter.Tables[0].Columns.Remove("BillType");
+            if (tempList.Tables[0].Columns.Contains("BillType")) tempList.Tables[0].Columns.Remove("BillType");
 
             SelectFormEx frm = new SelectFormEx();
             frm.ModuleName = ModuleName;
             frm.FilterFieldID = "SmartSortingID";
             frm.FilterTagID = LanguageManager.GetLanguage(ModuleName, Name, "临时单");
             frm.FilterValueID = "";
-            frm.FilterTable = filter.Tables[0];
+            frm.FilterTable = tempList.Tables[0];
             frm.FieldCaptionList = new string[] { LanguageManager.GetLanguage(ModuleName, Name, "临时单")
                 ,LanguageManager.GetLanguage(ModuleName,Name,"手工单号")
                 ,LanguageManager.GetLanguage(ModuleName,Name,"单据日期")
@@ -633,11 +633,11 @@ namespace Torvoza.Eip
                 {
                     // A query runs only on an empty grid, so edited or reloaded quantities are not
                     // replaced when the user returns to this page.
-                    if (gvDetail.RowCount == 0) btnSerchDetail_Click(null, null);
+                    if (gvDetail.RowCount == 0) btnSearchDetail_Click(null, null);
                 }
                 else
                 {
-                    if (gvDetailHorz.RowCount == 0) btnSerchDetail_Click(null, null);
+                    if (gvDetailHorz.RowCount == 0) btnSearchDetail_Click(null, null);
                 }
 
                 btnPrevious.Enabled = true;

@@ -59,7 +59,7 @@ namespace Torvoza.Eip
         private SimpleButton btnSaveSorting;
         private SimpleButton btnSorting;
         private SimpleButton btnTempSave;
-        private SimpleButton btnSerchDetail;
+        private SimpleButton btnSearchDetail;
         private SpinEdit seRate;
         private DevGridControl dgDetailHorz;
         private GridView gvDetailHorz;
@@ -123,7 +123,7 @@ namespace Torvoza.Eip
             InitializeComponent();
         }
 
-        private void SmartSortingForm_Load(object sender, EventArgs e)
+        private void SmartOweSortingForm_Load(object sender, EventArgs e)
         {
             InitData();
             this.xtraTabControl1.SelectedTabPage = this.xtraTabPage1;
@@ -228,8 +228,8 @@ namespace Torvoza.Eip
             byte[] data = reportService.GetOutputItem(strReportDll, strModuleID, GlobalObject.UserID);
             // The service returns compressed bytes, which are unpacked to a JSON string and then
             // deserialized. Only the first table of the result is used.
-            string val2 = ZipService.Decompress2String(data);
-            ResultDataSet resultDataSet = JsonConvert.DeserializeObject<ResultDataSet>(val2);
+            string json = ZipService.Decompress2String(data);
+            ResultDataSet resultDataSet = JsonConvert.DeserializeObject<ResultDataSet>(json);
 
             // 初始化输出明细项目
             this.buttonEditOutputItemSelect1.OutputItemData = resultDataSet.Result.Tables[0];
@@ -308,7 +308,7 @@ namespace Torvoza.Eip
                 {
                     Sorting(row);
                 }
-                UpdateCrecitSortingData();
+                UpdateCreditSortingData();
             }
             else
             {
@@ -342,7 +342,7 @@ namespace Torvoza.Eip
                     if (ConvertService.ConvertToString(row["Customer_ID"]) != customerID) continue;
                     Sorting(row);
                 }
-                UpdateCrecitSortingData();
+                UpdateCreditSortingData();
             }
             else
             {
@@ -465,14 +465,14 @@ namespace Torvoza.Eip
 
             // 计算SumAssignQuantity列的值
             string expression = "";
-            int dtCount = 0;
+            int customerColumnCount = 0;
             foreach (GridColumn column in this.gvDetailHorz.Columns)
             {
                 if (!IsCustomerColumn(column)) continue;
-                if (dtCount > 0) expression += " + ";
+                if (customerColumnCount > 0) expression += " + ";
                 expression += "ISNULL([" + column.FieldName + "], 0)";
                 column.SummaryItem.SummaryType = SummaryItemType.Sum;
-                dtCount++;
+                customerColumnCount++;
             }
             DataTable dt = (DataTable)this.dgDetailHorz.DataSource;
             // The expression must be set after PopulateColumns, because the set of channel columns
@@ -517,7 +517,7 @@ namespace Torvoza.Eip
             // Credit rows are limited to the focused channel. The item named 出货订金代付比例 is always
             // hidden.
             this.gvCustomerCredit.ActiveFilterString = string.Format("ItemName <> '出货订金代付比例' AND Customer_ID = '{0}'", customerID);
-            UpdateCrecitSortingData();
+            UpdateCreditSortingData();
 
             if (this.dgOtherInfo.DataSource != null)
             {
@@ -549,26 +549,26 @@ namespace Torvoza.Eip
             // The picture loads on a background worker, so row changes do not block on the web
             // request. Each focus change starts a new worker, and the last one to finish sets the
             // image.
-            BackgroupShowPicture(goodsNo, colorID);
+            BackgroundShowPicture(goodsNo, colorID);
             BusinessControlComm.ShowPicture(true, this.gvDetail);
         }
 
-        private void BackgroupShowPicture(string goodsNo, string colorID)
+        private void BackgroundShowPicture(string goodsNo, string colorID)
         {
             BackgroundWorker bw = new BackgroundWorker();
-            bw.DoWork += new DoWorkEventHandler(backWorkShopPicture_DoWork);
-            bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backWorkShopPicture_RunWorkerCompleted);
+            bw.DoWork += new DoWorkEventHandler(backWorkShowPicture_DoWork);
+            bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backWorkShowPicture_RunWorkerCompleted);
             bw.RunWorkerAsync(new string[] { goodsNo, colorID });
         }
 
-        void backWorkShopPicture_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void backWorkShowPicture_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // RunWorkerCompleted is raised on the UI thread, so the control can be updated here.
             // A failed lookup shows no picture.
             this.pictureEdit1.Image = e.Error == null ? (Image)e.Result : null;
         }
 
-        void backWorkShopPicture_DoWork(object sender, DoWorkEventArgs e)
+        void backWorkShowPicture_DoWork(object sender, DoWorkEventArgs e)
         {
             string[] p = (string[])e.Argument;
 
@@ -578,11 +578,11 @@ namespace Torvoza.Eip
 
             GoodsPicture.PictureData data = GoodsPicture.GetGoodsPictureData(goodsNo, colorID, true);
 
-            string _Url = string.Empty;
+            string url = string.Empty;
             // When there is no picture record the URL stays empty.
-            if (data != null) _Url = data.Url;
+            if (data != null) url = data.Url;
 
-            Image img = GenericCommon.GetPictureFromWebUrl(_Url);
+            Image img = GenericCommon.GetPictureFromWebUrl(url);
 
             e.Result = img;
         }
@@ -603,7 +603,7 @@ namespace Torvoza.Eip
                     goodsNo, colorID, longValue, sizeValue);
             gvOtherInfoHorz.ActiveFilterString = activeFilterString;
 
-            BackgroupShowPicture(goodsNo, colorID);
+            BackgroundShowPicture(goodsNo, colorID);
             BusinessControlComm.ShowPicture(true, this.gvDetailHorz);
         }
 

@@ -65,7 +65,7 @@ namespace SmartOweSorting.Tests
                 var output = d.Get<Torvoza.Controls.ButtonEditOutputItemSelect>("buttonEditOutputItemSelect1");
                 d.OnDialog = f => Driver.CheckAndAccept(f, r => r["FieldName"].ToString() == "Brand");
                 output.PerformClick(output.Properties.Buttons[1]);
-                d.Click("btnSerchDetail");
+                d.Click("btnSearchDetail");
                 Assert.Equal("拓沃", d.Table("dgDetail").Select("Goods_No='G001' AND Customer_ID='C001'").Single()["Brand"]);
                 Assert.NotEqual(0, d.View("gvOtherInfo").RowCount);
             }
