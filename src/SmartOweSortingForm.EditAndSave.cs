@@ -11,7 +11,7 @@ namespace Torvoza.Eip
         /// </summary>
         private void btnSearchCredit_Click(object sender, EventArgs e)
         {
-            System.Data.DataSet dsCreditInfo = Fgs.Agent.SmartSorting.GetCreditInformationForMultipleCustomer((System.Data.DataSet)customerTreeButtonEdit1.GetData());
+            System.Data.DataSet dsCreditInfo = Fgs.Agent.SmartSorting.GetCreditInformationForMultipleCustomer(customerTreeButtonEdit1.GetData());
             dgCreditDetail.DataSource = dsCreditInfo.Tables[0];
             Common.GenericCommon.GridViewBestFitColumns(gvCreditDetail);
         }
@@ -142,7 +142,7 @@ namespace Torvoza.Eip
                     bool Cust_SortingQtNotOverOrderQt = false;
                     System.Data.DataTable table = Fgs.Agent.Generic.GetTableData("ChannelOptions", "Data", " And Name='Cust_SortingQtNotOverOrderQt' " +
                                                                                   "ANd OptionType='" + "Customer" + "' " +
-                                                                                      "and ChannelID='" + Core.ConvertService.ConvertToString(oweRow["Customer_ID"]).ToString().Replace("'", "''") + "'").Tables[0];
+                                                                                      "and ChannelID='" + Core.ConvertService.ConvertToString(oweRow["Customer_ID"]).Replace("'", "''") + "'").Tables[0];
                     if (table != null && table.Rows.Count > 0)
                     {
                         Cust_SortingQtNotOverOrderQt = Core.ConvertService.ConvertToBool(table.Rows[0]["Data"]);
@@ -168,7 +168,7 @@ namespace Torvoza.Eip
                     // The usable stock is the copied stock minus what other customers are given.
                     // The second test also rejects the edit when other customers have already used
                     // more than the stock, even if the new value is zero.
-                    if (Core.ConvertService.ConvertToInt(e.Value) > (usableStock - originalQuantity) || Core.ConvertService.ConvertToInt((usableStock - originalQuantity)) < 0)
+                    if (Core.ConvertService.ConvertToInt(e.Value) > (usableStock - originalQuantity) || (usableStock - originalQuantity) < 0)
                     {
                         e.ErrorText = LanguageManager.GetLanguage("", "", "配货数不能大于可用库存");
                         e.Valid = false;

@@ -517,11 +517,11 @@ namespace Torvoza.Eip
             BusinessCommon.AddFilter("chkstockempty", chkstockempty.EditValue, tbFilter);
             if (customerTreeButtonEdit1.Text != "" && customerTreeButtonEdit1.GetData() != null)
             {
-                result.Merge((DataSet)customerTreeButtonEdit1.GetData());
+                result.Merge(customerTreeButtonEdit1.GetData());
             }
             if (bmsGoods.Text != "" && bmsGoods.GetData() != null)
             {
-                result.Merge((DataSet)bmsGoods.GetData());
+                result.Merge(bmsGoods.GetData());
             }
             // Both order dates are always sent, set or not.
             BusinessCommon.AddFilter("order_datebegin", deOrderFrom.DateTime, tbFilter);
@@ -555,8 +555,7 @@ namespace Torvoza.Eip
                 {
                     goodsParam = bmsGoods.GetData();
                 }
-                DataSet orderFilter = null, resultDataSet = null;
-                orderFilter = GetOrderFilter();
+                DataSet orderFilter = GetOrderFilter(), resultDataSet = null;
                 DataSet otherInfoItem = GetOtherInfoItem(false);
                 DataTable otherFilter = buttonEditOutputItemSelect1.OutputItemSelectedData;
                 DataTable allOutputItemData = buttonEditOutputItemSelect1.OutputItemData;
@@ -664,7 +663,6 @@ namespace Torvoza.Eip
                     if (!GenericCommon.IsHasRow(resultDataSet.Tables["GoodsInformation"]) &&
                         !GenericCommon.IsHasRow(resultDataSet.Tables[0])) resultDataSet.Tables["CreditInformation"].Clear();
 
-                    customerParam = new DataSet();
                     dgCustomerCredit.DataSource = resultDataSet.Tables["CreditInformation"];
                     GenericCommon.GridViewBestFitColumns(gvCustomerCredit);
 

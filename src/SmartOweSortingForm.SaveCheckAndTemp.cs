@@ -178,7 +178,6 @@ namespace Torvoza.Eip
             DataSet dsOweAndUsableStock = SmartOweSorting.GetOweAndUsableStockData(sltWarehouse.Value, dsCustomerID, dsGoodsNo, dsFilter);
 
             DataTable difDetail = this.CreateDiffTable();
-            int number = CacheManager.MaxSizeCount;
             foreach (DataRow row in dsCurrent.Tables[0].Rows)
             {
                 // Each customer column is compared against the owe and stock figures of its own
@@ -505,7 +504,7 @@ namespace Torvoza.Eip
             // from the saved filter rows or shows the default caption.
             if (customerTreeButtonEdit1.Text != "")
             {
-                DataSet dsCondition = (DataSet)customerTreeButtonEdit1.GetData();
+                DataSet dsCondition = customerTreeButtonEdit1.GetData();
                 DataTable dt = BusinessCommon.GetConditionDataSetToTable(dsCondition, true);
                 dt.TableName = "CustomerCondition";
                 // Any existing condition table is removed first, because a DataSet cannot hold two
@@ -518,7 +517,7 @@ namespace Torvoza.Eip
             }
             if (bmsGoods.Text != "")
             {
-                DataSet dsCondition = (DataSet)bmsGoods.GetData();
+                DataSet dsCondition = bmsGoods.GetData();
                 DataTable dt = BusinessCommon.GetConditionDataSetToTable(dsCondition, true);
                 dt.TableName = "GoodsCondition";
                 if (dsTemp.Tables.Contains("GoodsCondition"))
@@ -730,7 +729,6 @@ namespace Torvoza.Eip
                 string colorId = ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("ColorID"));
                 string longData = ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Long"));
                 string customerId = ConvertService.ConvertToString(gvDetail.GetFocusedRowCellValue("Customer_ID"));
-                string columnName = gvDetail.FocusedColumn.FieldName;
 
                 // The lookup matches the focused detail row by goods, colour, length and customer.
                 // A UsableStock line found there turns on the highlight.
